@@ -1,0 +1,93 @@
+using System;
+using System.Collections.Generic;
+
+namespace beldaLix
+{
+    /// <summary>
+    /// Estimates speed from positions recorded over the last few seconds.
+    /// </summary>
+    public class Speedometer
+    {
+        public class Track
+        {
+            public double Latitude;
+            public double Longitude;
+            public double kmh;
+            public DateTime Taken;
+            
+            public Track(double lat, double lng)
+            {
+                Latitude = lat;
+                Longitude = lng;
+                // Local clock time; a clock change can make a track look too old or too new.
+                Taken = DateTime.Now;
+            }
+        }
+
+        private int TrackTimeMax = 3000; // 3 seconds
+        public List<Track> Tracks = new List<Track>();
+
+        /// <summary>
+        /// Tracks are kept in time order, so removal stops at the first track still inside the
+        /// window.
+        /// </summary>
+        public void Clean()
+        {
+            lock (Tracks)
+            {
+                int c = 0;
+                for (int i = 0; i < Tracks.Count; i++)
+                {
+                    var tr = Tracks[i];
+                    double tmp = (DateTime.Now - tr.Taken).TotalMilliseconds;
+                    if (tmp <= TrackTimeMax)
+                        break;
+                    c++;
+                }
+                if (c > 0)
+                {
+                    Tracks.RemoveRange(0, c); // delete from begin
+                }
+            }
+        }
+
+        public void Add(double lat, double lng)
+        {
+            lock (Tracks)
+            {
+                Tracks.Add(new Track(lat, lng));
+            }
+            Clean();
+        }
+
+        public double kmh()
+        {
+            Clean();
+
+            lock (Tracks)
+            {
+                // At least two tracks are needed; otherwise -1 signals no estimate.
+                if(Tracks.Count >= 2)
+                {
+                    var tr1 = Tracks[Tracks.Count - 1];
+                    var tr2 = Tracks[0];
+                    // Distance in metres between the newest and oldest track in the window, not
+                    // divided by the time between them.
+                    return GPS.Distance(tr1.Latitude, tr1.Longitude, tr2.Latitude, tr2.Longitude, DistanceType.Kilometers) * 1000;
+                }
+            }
+
+            return -1;
+        }
+
+        public double mph()
+        {
+            double km = kmh();
+            // The -1 no-estimate value is passed through unchanged instead of being converted.
+            if (km == -1)
+                return -1;
+
+            return GPS.KmToMiles(km);
+        }
+    }
+}
