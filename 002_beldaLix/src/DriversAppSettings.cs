@@ -12,7 +12,8 @@ namespace beldaLix {
         public enum MeasurementUnits {
             None = -1,
             Imperial = 0,
-            USCustomary = 1
+            USCustomary = 1,
+            Metric = 2
         };
 
         /// <summary>

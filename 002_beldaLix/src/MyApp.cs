@@ -9,7 +9,6 @@ using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 using Android.Graphics;
-using Java.Math;
 using Android.Locations;
 using Android.Webkit;
 using System.Json;

@@ -18,20 +18,14 @@ using Android.Content;
 using Android.Content.PM;
 using Android.OS;
 using Android.Runtime;
-using Android.Util;
 using Android.Views;
-using Android.Views.InputMethods;
 using Android.Widget;
 using Android.Net;
-using Android.Media;
-using Android.Telephony;
 
 using System.Net.Security;
 
-using Facebook.Login;
-using Android.Gms.Common;
+using Xamarin.Facebook.Login;
 using Android.Gms.Maps.Model;
-using Mime;
 
 namespace beldaLix
 {

@@ -1,9 +1,7 @@
 using System.Text;
 
-using Android.Util;
 using Android.OS;
 using Android.App;
-using Android.Media;
 using Android.Webkit;
 using Android.Graphics;
 using Android.Content;
@@ -11,15 +9,8 @@ using Android.Content.PM;
 using Android.Content.Res;
 using Android.Widget;
 using Android.Locations;
-using Android.Telephony;
-using Android.Hardware;
-using Android.Animation;
-using Android.Service.Carrier;
 using Android.Net;
-using Android.Graphics.Drawables;
 using Android.Runtime;
-using Android.Database;
-using Android.Provider;
 
 namespace beldaLix {
     public partial class MyAppActivity : iActivity {
@@ -180,6 +171,14 @@ namespace beldaLix {
         /// </summary>
         public override void InitUI() {
             InitUI2();
+        }
+
+        /// <summary>
+        /// Loads the page shell and shows the first screen, Home.
+        /// </summary>
+        public void InitUI2() {
+            webView.LoadUrl("file:///android_asset/index.html");
+            Command("UI('Home');");
         }
     }
 }

@@ -14,13 +14,10 @@ using Android.Graphics;
 using Android.Locations;
 using Android.OS;
 using Android.Views;
-using Android.Views.InputMethods;
 
 using System.Web;
-using System.Web.Services;
 using System.Json;
 using System.Linq;
-using Android.Provider;
 using beldaLix;
 
 namespace beldaLix

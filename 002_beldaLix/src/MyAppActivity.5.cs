@@ -3,7 +3,6 @@ using System.Linq;
 using System.Text;
 using System.Collections.Generic;
 using System.Net;
-using Android.Util;
 using Android.App;
 using Android.Content.PM;
 
@@ -11,7 +10,7 @@ namespace beldaLix
 {
 	public partial class MyAppActivity : iActivity
 	{
-		public string GetMyUI (string UI, IDictionary<string, string> q, ref string script)
+		public override string GetMyUI (string UI, IDictionary<string, string> q, ref string script)
 		{
 			StringBuilder UIHtml = new StringBuilder();
 

@@ -10,19 +10,15 @@ using System.Threading;
 using System.Web;
 using Android.App;
 using Android.Content;
-using Android.Media;
 using Android.OS;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
-using Android.Util;
 using Android.Content.PM;
 using Android.Gms.Maps;
 using Android.Gms.Maps.Model;
 using Android.Net;
 using Android.Webkit;
-using Android.Provider;
-using Android.Text.Method;
 using Xamarin.Facebook;
 using Xamarin.Facebook.Login;
 
@@ -44,12 +40,12 @@ namespace beldaLix
         string url;
         string Id;
 
-        public static Dictionary<string, IconStyle> Icons;
+        public static Dictionary<string, IconStyle> Icons = new Dictionary<string, IconStyle>();
 
-        public static List<string> NearbyToolbar;
-        public static List<string> TrafficToolbar;
-        public static List<string> GasStationToolbar;
-        public static List<string> ParkingToolbar;
+        public static List<string> NearbyToolbar = new List<string>();
+        public static List<string> TrafficToolbar = new List<string>();
+        public static List<string> GasStationToolbar = new List<string>();
+        public static List<string> ParkingToolbar = new List<string>();
 
         public static int ParkingMeterHrMax = 0;
 
@@ -63,14 +59,14 @@ namespace beldaLix
         Xamarin.Facebook.ICallbackManager callbackManager;
 
         public static Items<MyAppActivity.TrafficOffence> TrafficOffences;
-        public static List<string> TrafficSnapshotImagesHKI;
-        public static List<string> TrafficSnapshotImagesKLN;
-        public static List<string> TrafficSnapshotImagesTsuenWan;
-        public static List<string> TrafficSnapshotImagesTuenMun;
-        public static List<string> TrafficSnapshotImagesTaiPo;
-        public static List<string> TrafficSnapshotImagesShaTin;
+        public static List<string> TrafficSnapshotImagesHKI = new List<string>();
+        public static List<string> TrafficSnapshotImagesKLN = new List<string>();
+        public static List<string> TrafficSnapshotImagesTsuenWan = new List<string>();
+        public static List<string> TrafficSnapshotImagesTuenMun = new List<string>();
+        public static List<string> TrafficSnapshotImagesTaiPo = new List<string>();
+        public static List<string> TrafficSnapshotImagesShaTin = new List<string>();
         public static List<string> TrafficSnapshotImageBookmarks;
-        public static List<string> TrafficSnapshotImagesLanTau;
+        public static List<string> TrafficSnapshotImagesLanTau = new List<string>();
 
         /// <summary>
         /// Must run before FacebookLogin so the login result has a callback to report to;
@@ -299,7 +295,7 @@ namespace beldaLix
         /// Any setting other than Metric, including Imperial, chooses the mile, mph, gallon and mpg
         /// strings, whereas KmMiles converts distances only for USCustomary.
         /// </summary>
-        public string t(string code)
+        public override string t(string code)
         {
             if (code == "STR_KM_MILE")
                 code = ((DriversAppSettings)App.Settings).Units == DriversAppSettings.MeasurementUnits.Metric ? "STR_KM" : "STR_MILE";
@@ -328,6 +324,45 @@ namespace beldaLix
             ThreadStart ts = new ThreadStart(LoadMarkers);
             thread = new Thread(ts);
             thread.Start();
+        }
+
+        /// <summary>
+        /// Today's brand prices of the three grades from the API server; false when they could not
+        /// be had, and the prices stay as they were.
+        /// </summary>
+        public bool GetGasPrices(ref FuelPrice regular, ref FuelPrice premium, ref FuelPrice diesel)
+        {
+            try
+            {
+                HttpWebRequest req = (HttpWebRequest)HttpWebRequest.Create(App.GetApiUrl("/FuelPrices"));
+                req.Timeout = 12000;
+                req.AutomaticDecompression = DecompressionMethods.Deflate | DecompressionMethods.GZip;
+
+                using (HttpWebResponse Response = (HttpWebResponse)req.GetResponse())
+                {
+                    using (StreamReader sr = new StreamReader(Response.GetResponseStream()))
+                    {
+                        JsonValue j = JsonValue.Load(sr);
+                        foreach (JsonObject item in (JsonArray)j["Prices"])
+                        {
+                            FuelPrice price = new FuelPrice();
+                            price.Caltex = (decimal)GetJsonDouble("Caltex", item);
+                            price.Shell = (decimal)GetJsonDouble("Shell", item);
+                            price.Esso = (decimal)GetJsonDouble("Esso", item);
+                            price.Sinopec = (decimal)GetJsonDouble("Sinopec", item);
+                            price.PetroChina = (decimal)GetJsonDouble("PetroChina", item);
+
+                            string grade = GetJsonString("Grade", item);
+                            if (grade == "Regular") regular = price;
+                            else if (grade == "Premium") premium = price;
+                            else if (grade == "Diesel") diesel = price;
+                        }
+                        return true;
+                    }
+                }
+            }
+            catch { }
+            return false;
         }
 
         public void LoadMarkers()

@@ -5,11 +5,12 @@ using Android.OS;
 using Android.Views;
 using Android.Webkit;
 using Android.Widget;
-using Facebook;
+using Xamarin.Facebook;
 using beldaLix;
 using SQLite;
 using System;
 using System.IO;
+using System.Collections.Generic;
 using System.Json;
 using System.Linq;
 using System.Text;
@@ -25,14 +26,18 @@ namespace beldaLix
     {
       ProductPremiumMembershipMontly = "";
       ProductPremiumMembershipYearly = "";
+      App.AppId = "pelledor";
+      App.Languages = new List<string> { "zh-hk", "zh-cn", "en-us" };
+      App.PlayStore = "https://play.google.com/store/apps/details?id=com.beldalix.drivers";
 
   		// Runs once per process, before the first use of the class, so everything loaded and
   		// registered here is shared by every instance. Status is loaded without checking whether
   		// its file existed.
   		App.Status = (DriversAppStatus)Table.Load("Status.xml", typeof(DriversAppStatus));
-	  	// The out flag reports whether Settings.xml was present; the checks below use it to tell a
+	  	// The exists flag reports whether Settings.xml was present; the checks below use it to tell a
 	  	// first run from a saved choice.
-	  	App.Settings = (PelleDorSettings)Table.Load("Settings.xml", typeof(PelleDorSettings), out bool exists);
+	  	bool exists = false;
+	  	App.Settings = (PelleDorSettings)Table.Load("Settings.xml", typeof(PelleDorSettings), ref exists);
       if (exists)
       {
         // App.Country and App.Language are filled only when a settings file exists; otherwise they

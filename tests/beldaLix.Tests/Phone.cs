@@ -1,0 +1,44 @@
+using System;
+using System.IO.IsolatedStorage;
+using System.Json;
+using Android.App;
+using Android.OS;
+using beldaLix;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace beldaLix.Tests
+{
+    /// <summary>The app launched once, as Android does, and the page's requests to it.</summary>
+    public static class Phone
+    {
+        static MyAppActivity activity;
+
+        public static MyAppActivity Activity
+        {
+            get
+            {
+                if (activity == null)
+                    activity = Instrumentation.StartActivity<MyAppActivity>();
+                return activity;
+            }
+        }
+
+        /// <summary>The request the page's script makes; the reply once the UI thread is idle.</summary>
+        public static JsonValue Request(string pathAndQuery)
+        {
+            string reply = Activity.webView.MakeRequest(pathAndQuery);
+            Looper.Idle();
+            return reply == "" ? null : JsonValue.Parse(reply);
+        }
+
+        /// <summary>Removes the files the app wrote to isolated storage.</summary>
+        public static void CleanStorage(params string[] files)
+        {
+            using (var storage = IsolatedStorageFile.GetUserStoreForApplication())
+                foreach (var file in files)
+                    if (storage.FileExists(file)) storage.DeleteFile(file);
+        }
+    }
+}
