@@ -1,16 +1,102 @@
+using System;
+using System.Globalization;
 using System.Linq;
+using Android.App;
+using Android.Content;
+using Xamarin.Facebook.Login;
 using Xunit;
 
 namespace beldaLix.Tests
 {
     public class StartTests
     {
+        static string Iso(DateTime t) => t.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss.fffZ", CultureInfo.InvariantCulture);
+
         [Fact]
         public void LaunchShowsFirstScreen()
         {
             var activity = Phone.Activity;
             Assert.Same(activity, App.Activity);
+            Assert.Equal("file:///android_asset/index.html", activity.webView.Url);
             Assert.Contains("UI('Home');", activity.webView.Scripts);
+        }
+
+        [Fact]
+        public void SettingsLanguageChangesNextScreenAndDates()
+        {
+            var sunday = new DateTime(2026, 12, 13);
+            try
+            {
+                Assert.Equal("ok", (string)Phone.Request("/be?function=Settings&lang=en-us&RealTimeFuelPrice=on")["status"]);
+                Assert.Contains("<h1>Settings</h1>", (string)Phone.Request("/ui?name=Settings")["html"]);
+                Assert.Equal("Sun", Phone.Activity.GetDayOfWeek(sunday));
+                Assert.Equal("Dec", Phone.Activity.GetMonth(sunday));
+
+                Phone.Request("/be?function=Settings&lang=zh-hk&RealTimeFuelPrice=on");
+                Assert.Contains("<h1>設定</h1>", (string)Phone.Request("/ui?name=Settings")["html"]);
+                Assert.Equal("星期日", Phone.Activity.GetDayOfWeek(sunday));
+                Assert.Equal("12月", Phone.Activity.GetMonth(sunday));
+            }
+            finally
+            {
+                App.Language = App.Settings.Language = "zh-hk";
+                Phone.CleanStorage("Settings.xml", "Status.xml");
+            }
+        }
+
+        [Fact]
+        public void CarParkCountdownAlarmsNotifyAndStop()
+        {
+            var alarms = (AlarmManager)Phone.Activity.GetSystemService(Context.AlarmService);
+            var notifications = (NotificationManager)Phone.Activity.GetSystemService(Context.NotificationService);
+            try
+            {
+                var reply = Phone.Request("/be?function=ParkingAssistant&action=CarParkCountDownStart&DateTimePickerCarParkStart=" + Iso(DateTime.Now) +
+                    "&DateTimePickerCarParkExpire=" + Iso(DateTime.Now.AddMinutes(60)) + "&CarParkAlertTime=15+MIN&ParkingLevel=B2&ll=22.3,114.17");
+                Assert.StartsWith("StartCarparkCountdown(new Date(", (string)reply["js"]);
+                Assert.Equal(2, alarms.Alarms.Count);
+
+                alarms.AdvanceClock(TimeSpan.FromMinutes(46));
+                Assert.Equal(App.lang.GetString("STR_PARKING_ALERT"), notifications.Shown[0].Title);
+                Assert.Equal(string.Format(App.lang.GetString("STR_PARKING_EXPIRING_TIME"), 60), notifications.Shown[0].Text);
+                Assert.False(notifications.Shown.ContainsKey(1));
+
+                alarms.AdvanceClock(TimeSpan.FromMinutes(15));
+                Assert.Equal(App.lang.GetString("STR_PARKING_EXPIRED"), notifications.Shown[1].Text);
+
+                Phone.Request("/be?function=ParkingAssistant&action=CarParkCountDownStart&DateTimePickerCarParkExpire=" + Iso(DateTime.Now.AddHours(2)) + "&CarParkAlertTime=1+HR");
+                Assert.Equal(2, alarms.Alarms.Count);
+                Phone.Request("/be?function=ParkingAssistant&action=ParkingCountDownStop");
+                Assert.Empty(alarms.Alarms);
+            }
+            finally
+            {
+                notifications.Shown.Clear();
+                Phone.CleanStorage("Settings.xml");
+            }
+        }
+
+        [Fact]
+        public void CarParkExpiryInPastAsksForExpiryDate()
+        {
+            var reply = Phone.Request("/be?function=ParkingAssistant&action=CarParkCountDownStart&DateTimePickerCarParkExpire=" + Iso(DateTime.Now.AddMinutes(-5)));
+            Assert.Equal("failed", (string)reply["status"]);
+            Assert.Equal("MessageBox('" + Phone.Activity.t("STR_SET_EXPIRE_DATE") + "');", (string)reply["js"]);
+        }
+
+        [Fact]
+        public void FacebookSignInRunsLoginDriverAndCancelDoesNothing()
+        {
+            var scripts = Phone.Activity.webView.Scripts;
+            Phone.Request("/be?function=Facebook&action=Login");
+            Assert.True(LoginManager.Instance.SignInShown);
+            int before = scripts.Count;
+            LoginManager.Instance.CompleteSignIn(null);
+            Assert.Equal(before, scripts.Count);
+
+            Phone.Request("/be?function=Facebook&action=Login");
+            LoginManager.Instance.CompleteSignIn("Chan Tai Man");
+            Assert.StartsWith("LoginDriver('fb','Chan Tai Man','", scripts.Last());
         }
     }
 }
