@@ -142,6 +142,7 @@ namespace beldaLix
                         // sends that position back as "id".
                         MyAppActivity.TrafficOffences.items = MyAppActivity.TrafficOffences.items.OrderByDescending(x => x.Date).ToList();
                         ((Items<TrafficOffence>)MyAppActivity.TrafficOffences).Save();
+                        success = true;
                     }
                     else if (function == "PointSystemListing")
                     {
@@ -672,8 +673,8 @@ namespace beldaLix
             {
                 return "{\"status\":\"ok\"}";
             }
-            // An empty string means the request was not handled. Only the Settings branch sets
-            // success, and PointSystemEdit and unknown functions fall through to here.
+            // An empty string means the request was not handled. The Settings and PointSystemEdit
+            // branches set success, and unknown functions fall through to here.
             return "";
         }
 

@@ -15,6 +15,12 @@ namespace beldaLix.Tests
     {
         static MyAppActivity activity;
 
+        /// <summary>A new device: none of the app's files from an earlier run.</summary>
+        static Phone()
+        {
+            CleanStorage("Status.xml", "Settings.xml", "Vehicles.xml", "Todos.xml", "TrafficOffences.xml");
+        }
+
         public static MyAppActivity Activity
         {
             get

@@ -71,9 +71,11 @@ namespace beldaLix
                 {
                     var tr1 = Tracks[Tracks.Count - 1];
                     var tr2 = Tracks[0];
-                    // Distance in metres between the newest and oldest track in the window, not
-                    // divided by the time between them.
-                    return GPS.Distance(tr1.Latitude, tr1.Longitude, tr2.Latitude, tr2.Longitude, DistanceType.Kilometers) * 1000;
+                    // Distance between the newest and oldest track in the window over the time
+                    // between them; two tracks taken at the same time give no estimate.
+                    double hours = (tr1.Taken - tr2.Taken).TotalHours;
+                    if (hours > 0)
+                        return GPS.Distance(tr1.Latitude, tr1.Longitude, tr2.Latitude, tr2.Longitude, DistanceType.Kilometers) / hours;
                 }
             }
 

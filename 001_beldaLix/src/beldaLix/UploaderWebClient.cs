@@ -18,5 +18,12 @@ namespace beldaLix
         {
             this.Timeout = timeout;
         }
+
+        protected override WebRequest GetWebRequest(System.Uri address)
+        {
+            WebRequest request = base.GetWebRequest(address);
+            request.Timeout = this.Timeout;
+            return request;
+        }
     }
 }
