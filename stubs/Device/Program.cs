@@ -25,6 +25,8 @@ static class Device
 
     static void Main()
     {
+        App.ApiHost = ApiServer.Server.StartTrusted();
+        Console.WriteLine("API server stand-in at " + App.ApiHost);
         Toast.Shown += text => Console.WriteLine("toast: " + text);
         Service<NotificationManager>(Context.NotificationService).Notified += (id, n) => Console.WriteLine("notification " + id + ": " + n.Title + " - " + n.Text);
 

@@ -19,6 +19,7 @@ namespace beldaLix.Tests
         static Phone()
         {
             CleanStorage("Status.xml", "Settings.xml", "Vehicles.xml", "Todos.xml", "TrafficOffences.xml");
+            App.ApiHost = ApiServer.Server.StartTrusted();
         }
 
         public static MyAppActivity Activity
@@ -37,6 +38,12 @@ namespace beldaLix.Tests
             string reply = Activity.webView.MakeRequest(pathAndQuery);
             Looper.Idle();
             return reply == "" ? null : JsonValue.Parse(reply);
+        }
+
+        /// <summary>Where the device is now (0,0: no position).</summary>
+        public static void Location(double lat, double lng)
+        {
+            ((Android.Locations.LocationManager)Activity.GetSystemService(Android.Content.Context.LocationService)).SetLocation(lat, lng);
         }
 
         /// <summary>Removes the files the app wrote to isolated storage.</summary>

@@ -1,0 +1,145 @@
+using System;
+using System.Diagnostics;
+using System.Linq;
+using System.Threading;
+using Android.Gms.Maps;
+using Android.Gms.Maps.Model;
+using Android.OS;
+using Xunit;
+
+namespace beldaLix.Tests
+{
+    public class ServerJobTests
+    {
+        static string Html(string query) => (string)Phone.Request("/be?" + query)["html"];
+
+        [Fact]
+        public void NearbyListsPlacesByDistanceAndVoteChangesNextListing()
+        {
+            Phone.Location(22.3193, 114.1694);
+            string listing = Html("function=Nearby&type=&force=1");
+            Assert.True(listing.IndexOf("Mong Kok Car Park") < listing.IndexOf("Kwong Wah Hospital"));
+            Assert.DoesNotContain("Central Car Park", listing);
+            Assert.Contains("<small class=\"meterIndicator\">88 <span>" + Phone.Activity.t("STR_M") + "</span></small>", listing);
+            Assert.Contains("id=\"Place_Vote_22_319300_114_169400\" style=\"height: 80%;\"", listing);
+
+            Phone.Request("/be?function=Vote&type=Place&ll=22.319300,114.169400&option=1");
+            var clock = Stopwatch.StartNew();
+            while (!listing.Contains("height: 81%") && clock.ElapsedMilliseconds < 5000)
+            {
+                Thread.Sleep(50);
+                listing = Html("function=Nearby&type=&force=1");
+            }
+            Assert.Contains("id=\"Place_Vote_22_319300_114_169400\" style=\"height: 81%;\"", listing);
+        }
+
+        [Fact]
+        public void GasPricesListsGradePriceOrNoPriceEntry()
+        {
+            Phone.Location(22.3193, 114.1694);
+            string premium = Html("function=GasPrices&grade=Premium");
+            Assert.Contains("<span class=\"price\">$31.05</span>", premium);
+            Assert.True(premium.IndexOf("Caltex Yau Ma Tei") < premium.IndexOf("Esso Tai Kok Tsui"));
+            Assert.Contains("<span class=\"price\">$27.05</span>", Html("function=GasPrices&grade=Diesel"));
+
+            Phone.Location(22.45, 114.03);
+            Assert.Contains(Phone.Activity.t("STR_NO_GAS_PRICE"), Html("function=GasPrices&grade=Regular"));
+        }
+
+        [Fact]
+        public void MapMarkersFollowCameraAndInfoWindowOpensDetails()
+        {
+            var activity = Phone.Activity;
+            Phone.Location(22.3193, 114.1694);
+            Phone.Request("/be?function=Map&id=TestMap&action=Create&left=0&top=94&right=0&bottom=0");
+            GoogleMap map = activity.mapViews["TestMap"].googleMap;
+            try
+            {
+                Phone.Request("/be?function=Map&id=TestMap&action=ShowLocation&ll=22.3193,114.1694");
+                Phone.Request("/be?function=Map&id=TestMap&action=GetMapMarkers&Type=parking&Subtype=");
+                WaitFor(() => map.Markers.Count == 2);
+                Assert.Equal(new[] { "Mong Kok Car Park", "Argyle Street Meters" }, map.Markers.Select(m => m.Title).OrderByDescending(t => t));
+                var kept = map.Markers.First(m => m.Title == "Mong Kok Car Park");
+
+                Looper.Run(() => map.MoveCamera(CameraUpdateFactory.NewLatLngZoom(new LatLng(22.3000, 114.1694), 14)));
+                WaitFor(() => map.Markers.Count == 3);
+                Assert.Contains(kept, map.Markers);
+                Assert.Contains(map.Markers, m => m.Title == "Central Car Park");
+
+                Looper.Run(() => map.MoveCamera(CameraUpdateFactory.NewLatLngZoom(new LatLng(22.2819, 114.1580), 16)));
+                WaitFor(() => map.Markers.Count == 1);
+                Assert.Equal("Central Car Park", map.Markers[0].Title);
+
+                int scripts = activity.webView.Scripts.Count;
+                Looper.Run(() => map.TapInfoWindow(map.Markers[0]));
+                Assert.Equal("UI('/Api/UI/Place/Details?ll=22.281900,114.158000&myll=22.319300,114.169400&icon=carpark');", activity.webView.Scripts.Last());
+                var page = Phone.Request("/ui?name=" + Uri.EscapeDataString("/Api/UI/Place/Details?ll=22.281900,114.158000&myll=22.319300,114.169400&icon=carpark"));
+                Assert.Contains("Central Car Park", (string)page["html"]);
+                Assert.Contains("(4.3 " + activity.t("STR_KM") + ")", (string)page["html"]);
+            }
+            finally
+            {
+                Phone.Request("/be?function=Map&id=TestMap&action=Remove");
+            }
+        }
+
+        static void WaitFor(Func<bool> condition)
+        {
+            var clock = Stopwatch.StartNew();
+            while (!condition() && clock.ElapsedMilliseconds < 5000) { Thread.Sleep(20); Looper.Idle(); }
+        }
+
+        [Fact]
+        public void JourneyTimeIndicatorColours()
+        {
+            string h1 = (string)Phone.Request("/be?function=JourneyTimeIndicator&LocationId=H1")["js"];
+            Assert.Contains("$('#CHIndicator').text('12');", h1);
+            Assert.Contains("$('#CHIndicator').addClass('red');", h1);
+            Assert.Contains("$('#EHIndicator').addClass('yellow');", h1);
+            Assert.Contains("$('#WHIndicator').addClass('green');", h1);
+            string k01 = (string)Phone.Request("/be?function=JourneyTimeIndicator&LocationId=K01")["js"];
+            Assert.EndsWith("$('#WHIndicator').removeClass('red').removeClass('green').removeClass('yellow');", k01);
+        }
+
+        [Fact]
+        public void SpecialTrafficNewsListsMessagesOrNoNewsWhenServerDown()
+        {
+            Assert.Contains("Lane closure on Tolo Highway near Tai Po.", Html("function=SpecialTrafficNewsListing"));
+            string host = App.ApiHost;
+            try
+            {
+                App.ApiHost = "localhost:1";
+                string down = Html("function=SpecialTrafficNewsListing");
+                Assert.Contains(Phone.Activity.t("STR_TRAFFIC_NO_NEWS"), down);
+                Assert.DoesNotContain("Tolo", down);
+            }
+            finally { App.ApiHost = host; }
+        }
+
+        [Fact]
+        public void SnapshotImageNearbyWithoutPositionReturnsAtOnce()
+        {
+            Phone.Location(0, 0);
+            Assert.Equal("{\"status\":\"ok\"}", Phone.Request("/be?function=SnapshotImageNearby").ToString().Replace(" ", ""));
+            Phone.Location(22.3193, 114.1694);
+            string near = Html("function=SnapshotImageNearby");
+            Assert.Contains("K109F", near);
+            Assert.DoesNotContain("H429F", near);
+        }
+
+        [Fact]
+        public void CouponsListServerCouponsTranslated()
+        {
+            string coupons = Html("function=Coupons");
+            Assert.Contains("<li id=\"Coupon_C1\"><h3>10% off car wash</h3><p>" + Phone.Activity.t("STR_DETAILS") + "</p></li>", coupons);
+            Assert.Contains("Coupon_C2", coupons);
+        }
+
+        [Fact]
+        public void GasPricesScreenShowsBrandPrices()
+        {
+            string html = (string)Phone.Request("/ui?name=GasPrices")["html"];
+            Assert.Contains("var data01 = [29.6, 29.85, 29.95, 28.9, 28.95];", html);
+        }
+    }
+}
