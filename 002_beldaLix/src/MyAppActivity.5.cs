@@ -3600,6 +3600,507 @@ $(function(){
 ");
 			}
 
+			else if (UI == "Home")
+			{
+				SetVariable("VAR_DEFAULT_VEHICLE", ((DriversAppSettings)App.Settings).DefaultVehicle);
+				UIHtml.Append(@"
+<script>
+function OnCreateUI()
+{
+    LoadUIHome();
+}
+
+function LoadUIHome()
+{
+    " + j("/be", "function:'LoadVehicle',LicensePlate:(Vehicle.LicensePlate ? Vehicle.LicensePlate : 'VAR_DEFAULT_VEHICLE')", "$('#HomeVehicle').text(Vehicle.LicensePlate + ' ' + Vehicle.Make + ' ' + Vehicle.Model);") + @"
+    " + j("/be", "function:'RunningText'", "if (j.html != undefined) $('#RunningText').text(j.html);") + @"
+    " + j("/be", "function:'Nearby',type:'',force:1", "") + @"
+}
+
+function SetNearbyListing(html, force)
+{
+    $('#NearbyListing').html(html);
+}
+
+function VotePlace(id, option)
+{
+    var p = id.substring(11).split('_');
+    " + j("/be", "function:'Vote',type:'Place',ll:p[0] + '.' + p[1] + ',' + p[2] + '.' + p[3],option:option", "") + @"
+}
+
+$(function(){
+    $('#btnHomeVehicle').click(function(){
+        UI('VehicleEdit', Vehicle.LicensePlate);
+    });
+
+    $('#NearbyListing').on('click', 'li', function(){
+        if (this.id == '')
+            return;
+        " + j("/be", "function:'Place',action:'Details',type:'Nearby',id:this.id", "") + @"
+    });
+
+    $('#NearbyListing').on('click', '.listingRatingPercentageBar', function(e){
+        e.stopPropagation();
+        VotePlace($(this).children().attr('id'), 1);
+    });
+
+    $('#btnHomeTabBar01').click(function(){
+        UI('Coupons', 'UI2');
+    });
+    $('#btnHomeTabBar02').click(function(){
+        UI('ParkingAssistant', 'UI3');
+    });
+    $('#btnHomeTabBar04').click(function(){
+        UI('Traffic', 'UI4');
+    });
+    $('#btnHomeTabBar05').click(function(){
+        UI('Features', 'UI5');
+    });
+});
+</script>
+<div class=""headerWrapper"">
+    <div data-role=""header"" class=""pageHeader"" data-theme=""b"">
+        <h1>STR_LICENSEPLATE</h1>
+    </div>
+</div>
+<div id=""ScrollContent"" class=""pageBody withHeader withFooter"">
+    <div data-role=""content"">
+        <div class=""contentBody"">
+            <ul data-role=""listview"" class=""plainListView"">
+                <li id=""btnHomeVehicle""><h3 id=""HomeVehicle""></h3><p>STR_EDIT_CAR</p></li>
+            </ul>
+            <p id=""RunningText""></p>
+            <h3>STR_PLACES_NEARBY</h3>
+            <ul data-role=""listview"" class=""plainListView thumbListView withRightItems"" id=""NearbyListing"">
+            </ul>
+        </div>
+    </div>
+</div>
+<footer class=""footer"">
+    <div class=""footerTabBar"">
+        <ul>
+            <li><div id=""btnHomeTabBar01"" class=""tabBarBtn01""><span>STR_COUPONS</span></div></li>
+            <li><div id=""btnHomeTabBar02"" class=""tabBarBtn02""><span>STR_PARKINGASSISTANT</span></div></li>
+            <li><div id=""btnHomeTabBar03"" class=""tabBarBtn03 selected""></div></li>
+            <li><div id=""btnHomeTabBar04"" class=""tabBarBtn04""><span>STR_TRAFFIC</span></div></li>
+            <li><div id=""btnHomeTabBar05"" class=""tabBarBtn05""><span>STR_FEATURES</span></div></li>
+        </ul>
+    </div>
+</footer>
+");
+			}
+			else if (UI == "ParkingAssistant")
+			{
+				DriversAppSettings.ParkingAssistantSettings parking = ((DriversAppSettings)App.Settings).ParkingAssistant;
+				if (parking.Parking == DriversAppSettings.ParkingAssistantSettings.ParkingType.CarPark)
+					SetVariable("VAR_COUNTDOWN", "StartCarparkCountdown(" + GetJSDate(parking.StartDate.ToLocalTime()) + ", " + GetJSDate(parking.ExpireDate.ToLocalTime()) + ");");
+				else if (parking.Parking == DriversAppSettings.ParkingAssistantSettings.ParkingType.Meter)
+					SetVariable("VAR_COUNTDOWN", "StartMeterCountdown(" + GetJSDate(parking.StartDate.ToLocalTime()) + ", " + GetJSDate(parking.ExpireDate.ToLocalTime()) + ");");
+				UIHtml.Append(@"
+<script>
+var ParkingTimer = null;
+
+function OnCreateUI()
+{
+    " + j("/be", "function:'CurrentLocation',CurrentLocationCallback:'SetParkingLocation'", "") + @"
+    VAR_COUNTDOWN
+}
+
+function SetParkingLocation(lat, lng, ll)
+{
+    $('.ParkingLocation').val(ll);
+}
+
+function StartCountdown(start, expire)
+{
+    clearInterval(ParkingTimer);
+    $('#ParkingForms').hide();
+    $('#ParkingCountdownWrapper').show();
+    $('#ParkingCountdownExpire').text(expire.toLocaleString());
+    ParkingTimer = setInterval(function () {
+        $('#ParkingCountdown').text(Math.max(0, Math.round((expire - new Date()) / 60000)));
+    }, 1000);
+}
+
+function StartCarparkCountdown(start, expire)
+{
+    StartCountdown(start, expire);
+}
+
+function StartMeterCountdown(start, expire)
+{
+    StartCountdown(start, expire);
+}
+
+function StopCountdown()
+{
+    clearInterval(ParkingTimer);
+    $('#ParkingCountdownWrapper').hide();
+    $('#ParkingForms').show();
+}
+
+$(function(){
+    $('#btnCarParkStart').click(function(){
+        $('#DateTimePickerCarParkStart').val(new Date().toISOString());
+        $('#DateTimePickerCarParkExpire').val(new Date($('#CarParkExpire').val()).toISOString());
+        " + j("/be?function=ParkingAssistant&action=CarParkCountDownStart&\" + $('#ParkingCarParkForm').serialize() + \"", "", "") + @"
+    });
+    $('#btnMeterStart').click(function(){
+        $('#DateTimePickerMeterStart').val(new Date().toISOString());
+        " + j("/be?function=ParkingAssistant&action=MeterCountDownStart&\" + $('#ParkingMeterForm').serialize() + \"", "", "") + @"
+    });
+    $('#btnParkingStop').click(function(){
+        " + j("/be", "function:'ParkingAssistant',action:'ParkingCountDownStop'", "StopCountdown();") + @"
+    });
+
+    $('#btnParkingAssistantTabBar01').click(function(){
+        UI('Coupons', 'UI2');
+    });
+    $('#btnParkingAssistantTabBar03').click(function(){
+        UI('Home', 'UI1');
+    });
+    $('#btnParkingAssistantTabBar04').click(function(){
+        UI('Traffic', 'UI4');
+    });
+    $('#btnParkingAssistantTabBar05').click(function(){
+        UI('Features', 'UI5');
+    });
+});
+</script>
+<div class=""headerWrapper"">
+    <div data-role=""header"" class=""pageHeader"" data-theme=""b"">
+        <h1>STR_PARKINGASSISTANT</h1>
+    </div>
+</div>
+<div id=""ScrollContent"" class=""pageBody withHeader withFooter"">
+    <div data-role=""content"">
+        <div class=""contentBody"">
+            <div id=""ParkingCountdownWrapper"" style=""display: none;"">
+                <h2><span id=""ParkingCountdown""></span> STR_MINUTE</h2>
+                <p id=""ParkingCountdownExpire""></p>
+                <div class=""ui-btn"" id=""btnParkingStop"">STR_CANCEL</div>
+            </div>
+            <div id=""ParkingForms"">
+            <form id=""ParkingCarParkForm"">
+                <h3>STR_TYPE_PARKING</h3>
+                <input type=""hidden"" name=""DateTimePickerCarParkStart"" id=""DateTimePickerCarParkStart"" value="""">
+                <input type=""hidden"" name=""DateTimePickerCarParkExpire"" id=""DateTimePickerCarParkExpire"" value="""">
+                <input type=""hidden"" name=""ll"" class=""ParkingLocation"" value="""">
+                <input type=""datetime-local"" id=""CarParkExpire"">
+                <select name=""CarParkAlertTime""><option value=""0 MIN"">0 STR_MINUTE</option><option value=""15 MIN"" selected=""selected"">15 STR_MINUTE</option><option value=""30 MIN"">30 STR_MINUTE</option><option value=""1 HR"">60 STR_MINUTE</option></select>
+                <input type=""text"" name=""ParkingLevel"" placeholder=""STR_LOCATION"">
+                <input type=""text"" name=""ParkingNotes"" placeholder=""STR_MESSAGE"">
+                <div class=""ui-btn"" id=""btnCarParkStart"">STR_SAVE</div>
+            </form>
+            <form id=""ParkingMeterForm"">
+                <h3>STR_PARKINGS</h3>
+                <input type=""hidden"" name=""DateTimePickerMeterStart"" id=""DateTimePickerMeterStart"" value="""">
+                <input type=""hidden"" name=""ll"" class=""ParkingLocation"" value="""">
+                <select name=""MeterTime""><option value=""15 MIN"">15 STR_MINUTE</option><option value=""30 MIN"">30 STR_MINUTE</option><option value=""1 HR"" selected=""selected"">60 STR_MINUTE</option><option value=""2 HR"">120 STR_MINUTE</option></select>
+                <select name=""MeterAlertTime""><option value=""0 MIN"">0 STR_MINUTE</option><option value=""15 MIN"" selected=""selected"">15 STR_MINUTE</option><option value=""30 MIN"">30 STR_MINUTE</option></select>
+                <input type=""text"" name=""ParkingLevel"" placeholder=""STR_LOCATION"">
+                <input type=""text"" name=""ParkingNotes"" placeholder=""STR_MESSAGE"">
+                <div class=""ui-btn"" id=""btnMeterStart"">STR_SAVE</div>
+            </form>
+            </div>
+        </div>
+    </div>
+</div>
+<footer class=""footer"">
+    <div class=""footerTabBar"">
+        <ul>
+            <li><div id=""btnParkingAssistantTabBar01"" class=""tabBarBtn01""><span>STR_COUPONS</span></div></li>
+            <li><div id=""btnParkingAssistantTabBar02"" class=""tabBarBtn02 selected""><span>STR_PARKINGASSISTANT</span></div></li>
+            <li><div id=""btnParkingAssistantTabBar03"" class=""tabBarBtn03""></div></li>
+            <li><div id=""btnParkingAssistantTabBar04"" class=""tabBarBtn04""><span>STR_TRAFFIC</span></div></li>
+            <li><div id=""btnParkingAssistantTabBar05"" class=""tabBarBtn05""><span>STR_FEATURES</span></div></li>
+        </ul>
+    </div>
+</footer>
+");
+			}
+			else if (UI == "FuelConsumption" || UI == "Expense" || UI == "Maintenance")
+			{
+				// The three record listings of the default vehicle: the ids below are the ones their
+				// listing replies fill.
+				SetVariable("VAR_LICENSE_PLATE", ((DriversAppSettings)App.Settings).DefaultVehicle);
+				string title = UI == "FuelConsumption" ? "STR_RECORDFUELCOMSUMPTION" : UI == "Expense" ? "STR_RECORDEXPENSE" : "STR_RECORDMAINTENANCE";
+				string amount = UI == "FuelConsumption" ? @"<strong id=""FuelConsumptionAmount""></strong> <small>STR_LITER_GALLON</small> <small class=""subInfo""><span id=""FuelConsumptionTotalSaleAvgMPG""></span> STR_KMPERL_MGA, $ <span id=""FuelConsumptionTotalSale""></span></small>"
+					: UI == "Expense" ? @"<small>$ </small><strong id=""ExpenseAmount""></strong>"
+					: @"<small>$ </small><strong id=""MaintenanceAmount""></strong><span id=""MaintenanceTotalSale"" style=""display: none;""></span>";
+				UIHtml.Append(@"
+<script>
+function OnCreateUI()
+{
+    LoadUI" + UI + @"();
+}
+
+function LoadUI" + UI + @"()
+{
+    $('#" + UI + @"Empty').hide();
+    $('#" + UI + @"Content').show();
+    " + j("/be", "function:'" + UI + "Listing',LicensePlate:'VAR_LICENSE_PLATE'", "Set" + UI + "Listing(j.html);") + @"
+}
+
+function Set" + UI + @"Listing(html)
+{
+    if (html == undefined)
+        return;
+
+    $('#" + UI + @"Listing').html(html);
+}
+
+$(function(){
+    $('#btnBack" + UI + @"').click(function(){
+        Back();
+    });
+
+    $('#btnAddNew" + UI + @", #btn" + UI + @"EmptyAdd').click(function(){
+        UI('" + UI + @"Edit', 'VAR_LICENSE_PLATE', -1);
+    });
+
+    $('#" + UI + @"Listing').on('click', 'li', function(){
+        if (this.id == '')
+            return;
+
+        UI('" + UI + @"Edit', 'VAR_LICENSE_PLATE', this.id);
+    });
+});
+</script>
+<div class=""headerWrapper"">
+    <div data-role=""header"" class=""pageHeader"" data-theme=""b"">
+        <div class=""ui-btn ui-btn-a ui-btn-left headerImgBtn headerBtnBack"" id=""btnBack" + UI + @"""></div>
+        <h1>" + title + @"</h1>
+        <div class=""ui-btn headerImgBtn headerBtnRight ui-btn-right headerBtnAdd"" id=""btnAddNew" + UI + @"""></div>
+    </div>
+</div>
+<div id=""ScrollContent"" class=""pageBody withHeader withoutFooter"">
+    <div data-role=""content"">
+        <div class=""contentBody"">
+            <div id=""" + UI + @"Content"">
+                <ul data-role=""listview"" class=""plainListView thumbListView withRightItems pseudoThumbListView indexListView"" id=""" + UI + @"Listing"">
+                </ul>
+            </div>
+            <div id=""" + UI + @"Empty"" style=""display: none;"">
+                <div id=""" + UI + @"EmptyMessageWrapper""><ul data-role=""listview"" class=""plainListView thumbListView withRightItems pseudoThumbListView indexListView"">
+                    <li class=""listingNoInfoBtn"" id=""btn" + UI + @"EmptyAdd""><span class=""dateBlock IconNoEntry""></span><span class=""listingNoInfo"" id=""" + UI + @"EmptyMessage"">STR_NO_DATA<strong>STR_ADDDATA</strong></span></li>
+                </ul></div>
+            </div>
+        </div>
+    </div>
+</div>
+<footer class=""footer"">
+    <div class=""footerSumWrapper"">
+        <ul data-role=""listview"" class=""plainListView thumbListView withRightItems noBorder androidNoOffset"">
+            <li><span class=""dateBlock"">
+                <h5 id=""" + UI + @"Items""></h5>
+                <small>STR_NOOFITEMS</small></span>
+                <p class=""ui-li-aside"">" + amount + @"</p>
+            </li>
+        </ul>
+    </div>
+</footer>
+");
+			}
+			else if (UI == "ExpenseEdit" || UI == "MaintenanceEdit")
+			{
+				// key1 is the vehicle's license plate and key2 the record's row, -1 for a new one.
+				string record = UI.Replace("Edit", "");
+				string licensePlate = GetStringValue("key1", q);
+				int tid = GetIntValue("key2", q);
+				SetVariable("VAR_ID", tid.ToString());
+				SetVariable("VAR_LICENSE_PLATE", licensePlate);
+				SetVariable("VAR_RECORD_DATE", "Update" + record + "Date(new Date());");
+				Vehicle currentVehicle = Vehicles.items.FirstOrDefault(v => v.LicensePlate == licensePlate);
+				string[] categories = UI == "ExpenseEdit"
+					? new string[] { "Parking", "STR_EXPENSETYPE_PARKING", "Toll", "STR_EXPENSETYPE_TOLL", "Wash", "STR_EXPENSETYPE_WASHANDWAX", "Decoration", "STR_EXPENSETYPE_DECORATION", "Inspection", "STR_EXPENSETYPE_INSPECTION", "Insurance", "STR_EXPENSETYPE_INSURANCE", "LicenseFee", "STR_EXPENSETYPE_LICENSEFEE", "Fine", "STR_EXPENSETYPE_FINE", "Misc", "STR_EXPENSETYPE_MISCELLANEOUS" }
+					: new string[] { "MotorOil", "STR_SERVICETYPE_MOTOROIL", "TransmissionOil", "STR_SERVICETYPE_TRANSMISSIONOIL", "AirConSystem", "STR_SERVICETYPE_AIRCONSYS", "AirFilter", "STR_SERVICETYPE_AIRFILTER", "Coolant", "STR_SERVICETYPE_COOLANT", "Battery", "STR_SERVICETYPE_BATTERY", "BrakeDiscPad", "STR_SERVICETYPE_BRAKEDISCPAD", "BrakeFluid", "STR_SERVICETYPE_BRAKEFLUID", "BrakeCheck", "STR_SERVICETYPE_BRAKECHECK", "Inspection", "STR_SERVICETYPE_INSPECTION", "Refrigerant", "STR_SERVICETYPE_REFRIGERANT", "SparkPlug", "STR_SERVICETYPE_SPARKPLUG", "Suspension", "STR_SERVICETYPE_SUSPENSION", "Tires", "STR_SERVICETYPE_TIRES", "TiresRotation", "STR_SERVICETYPE_TIRESROTATION", "TirePressure", "STR_SERVICETYPE_TIREPRESSURE", "WheelAlignment", "STR_SERVICETYPE_WHEELALIGNMENT", "WindsheildWipers", "STR_SERVICETYPE_WINDSHEILDWIPERS", "Others", "STR_SERVICETYPE_OTHERS" };
+				if (currentVehicle != null && tid != -1)
+				{
+					if (UI == "ExpenseEdit" && tid < currentVehicle.Expenses.Count)
+					{
+						Expense expense = currentVehicle.Expenses[tid];
+						SetVariable("VAR_RECORD_DATE", "UpdateExpenseDate(" + GetJSDate(expense.Date) + ");");
+						SetVariable("VAR_CATEGORY_" + expense.Category.ToUpper(), "selected=\"selected\"");
+						SetVariable("VAR_AMOUNT", expense.Amount);
+						SetVariable("VAR_LOCATION", WebUtility.HtmlEncode(expense.Location));
+						SetVariable("VAR_NOTE", WebUtility.HtmlEncode(expense.Note));
+					}
+					else if (UI == "MaintenanceEdit" && tid < currentVehicle.Maintenances.Count)
+					{
+						Maintenance maintenance = currentVehicle.Maintenances[tid];
+						SetVariable("VAR_RECORD_DATE", "UpdateMaintenanceDate(" + GetJSDate(maintenance.Date) + ");");
+						SetVariable("VAR_CATEGORY_" + maintenance.Category.ToUpper(), "selected=\"selected\"");
+						SetVariable("VAR_ODOMETER", maintenance.Odometer);
+						SetVariable("VAR_AMOUNT", maintenance.Amount);
+						SetVariable("VAR_LOCATION", WebUtility.HtmlEncode(maintenance.Location));
+						SetVariable("VAR_NOTE", WebUtility.HtmlEncode(maintenance.Note));
+					}
+				}
+				UIHtml.Append(@"
+<script>
+var dt" + record + @"Date = null;
+function Update" + record + @"Date(dt)
+{
+    dt" + record + @"Date = dt;
+    $('#" + record + @"Date').val(dt.toISOString());
+    $('#" + record + @"DateDisplay').text(dt.toDateString());
+}
+
+function Delete" + record + @"()
+{
+    " + j("/be?function=" + UI + "&action=delete&\" + $('#" + UI + "Form').serialize() + \"", "", "Back();LoadUI" + record + "();") + @"
+}
+
+$(function(){
+    $('#btn" + record + @"Date').click(function(){
+        DatePicker(dt" + record + @"Date, 'Update" + record + @"Date');
+    });
+    $('#btnBack" + UI + @"').click(function(){
+        Back();
+    });
+    $('#btnSavePage" + UI + @"').click(function(){
+        if ($('#" + record + @"Amount').val() == '')
+        {
+            MessageBox('STR_INPUT_MISSING STR_TOTALAMOUNT');
+            return;
+        }
+    " + j("/be?function=" + UI + "&action=save&\" + $('#" + UI + "Form').serialize() + \"", "", "Back();LoadUI" + record + "();") + @"
+    });
+    $('#btnDelete" + record + @"').click(function(){
+        Confirmation('STR_DELETE_RECORD', 'STR_DELETE', 'STR_CANCEL', 'Delete" + record + @"()');
+    });
+
+    VAR_RECORD_DATE
+});
+</script>
+<div class=""headerWrapper"">
+    <div data-role=""header"" class=""pageHeader"" data-theme=""b"">
+        <div class=""ui-btn ui-btn-a ui-btn-left headerImgBtn headerBtnBack"" id=""btnBack" + UI + @"""></div>
+        <h1 class=""narrow"">" + (UI == "ExpenseEdit" ? "STR_RECORDEXPENSE" : "STR_RECORDMAINTENANCE") + @"</h1>
+        <div class=""ui-btn ui-btn-right ui-btn-active"" id=""btnSavePage" + UI + @""">STR_SAVE</div>
+    </div>
+</div>
+<div id=""ScrollContent"" class=""pageBody withHeader withoutFooter"">
+    <div data-role=""content"">
+        <div class=""contentBody"">
+            <form id=""" + UI + @"Form"">
+                <input type=""hidden"" name=""id"" value=""VAR_ID"">
+                <input type=""hidden"" name=""LicensePlate"" value=""VAR_LICENSE_PLATE"">
+                <ul data-role=""listview"" class=""plainListView"">
+                    <li id=""btn" + record + @"Date""><h3>STR_DATE</h3><p id=""" + record + @"DateDisplay""></p>
+                        <input type=""hidden"" name=""" + record + @"Date"" id=""" + record + @"Date"" value=""""></li>
+                    <li><select name=""Category"">");
+				for (int i = 0; i < categories.Length; i += 2)
+					UIHtml.Append(@"<option value=""" + categories[i] + @""" VAR_CATEGORY_" + categories[i].ToUpper() + @">" + categories[i + 1] + @"</option>");
+				UIHtml.Append(@"</select></li>
+" + (UI == "MaintenanceEdit" ? @"                    <li><h3>STR_ODOMETER <small>STR_KM_MILE</small></h3><input name=""Odometer"" class=""right"" value=""VAR_ODOMETER"" type=""text"" placeholder=""--""/></li>
+" : "") + @"                    <li><h3>STR_TOTALAMOUNT</h3><input name=""Amount"" id=""" + record + @"Amount"" class=""right"" value=""VAR_AMOUNT"" type=""text"" placeholder=""--""/></li>
+                    <li><h3>STR_LOCATION</h3><input name=""Location"" value=""VAR_LOCATION"" type=""text""/></li>
+                    <li><h3>STR_MESSAGE</h3><input name=""Note"" value=""VAR_NOTE"" type=""text""/></li>
+                </ul>
+            </form>
+            <div class=""ui-btn"" id=""btnDelete" + record + @""">STR_DELETE</div>
+        </div>
+    </div>
+</div>
+");
+			}
+			else if (UI == "Reports")
+			{
+				UIHtml.Append(@"
+<script>
+function OnCreateUI()
+{
+    LoadUIReports();
+}
+
+function LoadUIReports()
+{
+    var month = $('#ReportsMonth').val().split('-');
+    $('#ReportDate').val(new Date(month[0], month[1] - 1, 1).toISOString());
+    " + j("/be?function=Reports&\" + $('#ReportsForm').serialize() + \"", "", "") + @"
+}
+
+$(function(){
+    $('#btnBackReports').click(function(){
+        Back();
+    });
+    $('#ReportsForm select, #ReportsMonth').change(function(){
+        LoadUIReports();
+    });
+});
+</script>
+<div class=""headerWrapper"">
+    <div data-role=""header"" class=""pageHeader"" data-theme=""b"">
+        <div class=""ui-btn ui-btn-a ui-btn-left headerImgBtn headerBtnBack"" id=""btnBackReports""></div>
+        <h1>STR_STATISTIC</h1>
+    </div>
+</div>
+<div id=""ScrollContent"" class=""pageBody withHeader withoutFooter"">
+    <div data-role=""content"">
+        <div class=""contentBody"">
+            <form id=""ReportsForm"">
+                <select name=""LicensePlate"">");
+				foreach (Vehicle v in Vehicles.items)
+					UIHtml.Append(@"<option value=""" + WebUtility.HtmlEncode(v.LicensePlate) + @"""" + (v.LicensePlate == ((DriversAppSettings)App.Settings).DefaultVehicle ? @" selected=""selected""" : "") + @">" + WebUtility.HtmlEncode(v.LicensePlate) + @"</option>");
+				UIHtml.Append(@"</select>
+                <input type=""month"" id=""ReportsMonth"" value=""" + DateTime.Now.ToString("yyyy-MM") + @""">
+                <input type=""hidden"" name=""ReportDate"" id=""ReportDate"" value="""">
+            </form>
+            <ul data-role=""listview"" class=""plainListView withRightItems"">
+                <li><h3>STR_RECORDFUELCOMSUMPTION</h3><p class=""ui-li-aside"">$ <span id=""ReportsFuelExpense""></span></p></li>
+                <li><h3>STR_RECORDMAINTENANCE</h3><p class=""ui-li-aside"">$ <span id=""ReportsMaintenanceExpense""></span></p></li>
+                <li><h3>STR_EXPENSETYPE_PARKING</h3><p class=""ui-li-aside"">$ <span id=""ReportsExpenseParking""></span></p></li>
+                <li><h3>STR_EXPENSETYPE_TOLL</h3><p class=""ui-li-aside"">$ <span id=""ReportsExpenseToll""></span></p></li>
+                <li><h3>STR_EXPENSETYPE_WASHANDWAX</h3><p class=""ui-li-aside"">$ <span id=""ReportsExpenseWash""></span></p></li>
+                <li><h3>STR_EXPENSETYPE_DECORATION</h3><p class=""ui-li-aside"">$ <span id=""ReportsExpenseDecoration""></span></p></li>
+                <li><h3>STR_EXPENSETYPE_INSPECTION</h3><p class=""ui-li-aside"">$ <span id=""ReportsExpenseInspection""></span></p></li>
+                <li><h3>STR_EXPENSETYPE_INSURANCE</h3><p class=""ui-li-aside"">$ <span id=""ReportsExpenseInsurance""></span></p></li>
+                <li><h3>STR_EXPENSETYPE_LICENSEFEE</h3><p class=""ui-li-aside"">$ <span id=""ReportsExpenseLicenseFee""></span></p></li>
+                <li><h3>STR_EXPENSETYPE_FINE</h3><p class=""ui-li-aside"">$ <span id=""ReportsExpenseFine""></span></p></li>
+                <li><h3>STR_EXPENSETYPE_MISCELLANEOUS</h3><p class=""ui-li-aside"">$ <span id=""ReportsExpenseMisc""></span></p></li>
+                <li><h3>STR_TOTALAMOUNT</h3><p class=""ui-li-aside"">$ <span id=""ReportsTotalExpense""></span></p></li>
+                <li><h3>STR_GAS_PRICES</h3><p class=""ui-li-aside"">$ <span id=""ReportsTotalFuelExpense""></span> / <span id=""ReportsTotalFuelAmount""></span> STR_LITER_GALLON</p></li>
+                <li><h3>STR_ODOMETER</h3><p class=""ui-li-aside""><span id=""ReportsTotalDistanceDriven""></span> STR_KM_MILE</p></li>
+                <li><h3>STR_KMPERL_MGA</h3><p class=""ui-li-aside""><span id=""ReportsAvgKMPerL""></span></p></li>
+                <li><h3>$ / STR_KM_MILE</h3><p class=""ui-li-aside""><span id=""ReportsAvgCostPerKM""></span></p></li>
+                <li><h3>$ / STR_LITER_GALLON</h3><p class=""ui-li-aside""><span id=""ReportsAvgCostPerL""></span></p></li>
+            </ul>
+        </div>
+    </div>
+</div>
+");
+			}
+			else if (UI == "Login")
+			{
+				UIHtml.Append(@"
+<script>
+$(function(){
+    $('#btnBackLogin').click(function(){
+        Back();
+    });
+    $('#btnFacebookLogin').click(function(){
+        " + j("/be", "function:'Facebook',action:'Login'", "") + @"
+    });
+});
+</script>
+<div class=""headerWrapper"">
+    <div data-role=""header"" class=""pageHeader"" data-theme=""b"">
+        <div class=""ui-btn ui-btn-a ui-btn-left headerImgBtn headerBtnBack"" id=""btnBackLogin""></div>
+        <h1>STR_ACCOUNT</h1>
+    </div>
+</div>
+<div id=""ScrollContent"" class=""pageBody withHeader withoutFooter"">
+    <div data-role=""content"">
+        <div class=""contentBody"">
+            <p id=""LoginName""></p>
+            <div class=""ui-btn"" id=""btnFacebookLogin"">Facebook</div>
+        </div>
+    </div>
+</div>
+");
+			}
 			return UIHtml.ToString();
 		}
 

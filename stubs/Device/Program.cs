@@ -53,7 +53,7 @@ static class Device
     {
         switch (a[0])
         {
-            case "ui": ShowScreen(a[1], a.Length > 2 ? a[2] : ""); break;
+            case "ui": ShowScreen(a[1], a.Length > 2 ? a[2].Split(' ')[0] : "", a.Length > 2 && a[2].Contains(' ') ? a[2].Split(' ')[1] : ""); break;
             case "be": Reply(activity.webView.MakeRequest("/be?" + a[1])); break;
             case "location":
                 var ll = a[1].Split(',').Select(x => double.Parse(x, CultureInfo.InvariantCulture)).ToArray();
@@ -63,7 +63,7 @@ static class Device
             case "map": Map(a[1], a[2].Split(' ')); break;
             case "clock": Service<AlarmManager>(Context.AlarmService).AdvanceClock(TimeSpan.FromMinutes(double.Parse(a[1].TrimStart('+'), CultureInfo.InvariantCulture))); break;
             case "facebook": LoginManager.Instance.CompleteSignIn(a[1] == "cancel" ? null : string.Join(" ", a.Skip(1))); break;
-            default: Console.WriteLine("actions: ui NAME [KEY1] | be QUERY | location LAT,LNG | map ID camera LAT,LNG ZOOM | map ID marker N | map ID info N | clock +MINUTES | facebook NAME | facebook cancel | quit"); break;
+            default: Console.WriteLine("actions: ui NAME [KEY1 [KEY2]] | be QUERY | location LAT,LNG | map ID camera LAT,LNG ZOOM | map ID marker N | map ID info N | clock +MINUTES | facebook NAME | facebook cancel | quit"); break;
         }
     }
 
@@ -87,13 +87,13 @@ static class Device
     static void PageRuns(string script)
     {
         Console.WriteLine("page runs: " + (script.Length > 300 ? script.Substring(0, 300) + "..." : script));
-        foreach (Match m in Regex.Matches(script, @"\bUI(?:Replace)?\('([^']*)'(?:\s*,\s*'([^']*)')?\)"))
-            ShowScreen(m.Groups[1].Value, m.Groups[2].Value);
+        foreach (Match m in Regex.Matches(script, @"\bUI(?:Replace)?\('([^']*)'(?:\s*,\s*'?([^',)]*)'?)?(?:\s*,\s*'?([^',)]*)'?)?\)"))
+            ShowScreen(m.Groups[1].Value, m.Groups[2].Value, m.Groups[3].Value);
     }
 
-    static void ShowScreen(string name, string key1)
+    static void ShowScreen(string name, string key1, string key2)
     {
-        var reply = JsonDocument.Parse(activity.webView.MakeRequest("/ui?name=" + WebUtility.UrlEncode(name) + "&key1=" + WebUtility.UrlEncode(key1))).RootElement;
+        var reply = JsonDocument.Parse(activity.webView.MakeRequest("/ui?name=" + WebUtility.UrlEncode(name) + "&key1=" + WebUtility.UrlEncode(key1) + "&key2=" + WebUtility.UrlEncode(key2))).RootElement;
         if (Field(reply, "status") != "ok") { Console.WriteLine("screen " + name + ": not there"); return; }
         Console.WriteLine("screen " + name + ":\n" + Text(Field(reply, "html")));
     }
