@@ -3693,9 +3693,9 @@ $(function(){
 			{
 				DriversAppSettings.ParkingAssistantSettings parking = ((DriversAppSettings)App.Settings).ParkingAssistant;
 				if (parking.Parking == DriversAppSettings.ParkingAssistantSettings.ParkingType.CarPark)
-					SetVariable("VAR_COUNTDOWN", "StartCarparkCountdown(" + GetJSDate(parking.StartDate.ToLocalTime()) + ", " + GetJSDate(parking.ExpireDate.ToLocalTime()) + ");");
+					SetVariable("VAR_COUNTDOWN", "StartCarparkCountdown(" + GetJSDate(parking.StartDate) + ", " + GetJSDate(parking.ExpireDate) + ");");
 				else if (parking.Parking == DriversAppSettings.ParkingAssistantSettings.ParkingType.Meter)
-					SetVariable("VAR_COUNTDOWN", "StartMeterCountdown(" + GetJSDate(parking.StartDate.ToLocalTime()) + ", " + GetJSDate(parking.ExpireDate.ToLocalTime()) + ");");
+					SetVariable("VAR_COUNTDOWN", "StartMeterCountdown(" + GetJSDate(parking.StartDate) + ", " + GetJSDate(parking.ExpireDate) + ");");
 				UIHtml.Append(@"
 <script>
 var ParkingTimer = null;
