@@ -10,16 +10,14 @@ namespace beldaLix.Tests
 {
     public class FaultTests
     {
-        static string Iso(DateTime t) => t.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss.fffZ", CultureInfo.InvariantCulture);
-
         [Fact]
         public void TrafficOffenceSaveIsOkAndListsPointsWithinTwoYears()
         {
             try
             {
-                var saved = Phone.Request("/be?function=PointSystemEdit&action=save&TrafficOffenceDate=" + Iso(DateTime.Now.AddMonths(-3)) + "&Road=Nathan+Road&Points=3&FixedPenalty=320");
+                var saved = Phone.Request("/be?function=PointSystemEdit&action=save&TrafficOffenceDate=" + Phone.Iso(DateTime.Now.AddMonths(-3)) + "&Road=Nathan+Road&Points=3&FixedPenalty=320");
                 Assert.Equal("ok", (string)saved["status"]);
-                Phone.Request("/be?function=PointSystemEdit&action=save&TrafficOffenceDate=" + Iso(DateTime.Now.AddYears(-2).AddDays(-1)) + "&Road=Old+Road&Points=5");
+                Phone.Request("/be?function=PointSystemEdit&action=save&TrafficOffenceDate=" + Phone.Iso(DateTime.Now.AddYears(-2).AddDays(-1)) + "&Road=Old+Road&Points=5");
 
                 var listing = Phone.Request("/be?function=PointSystemListing");
                 Assert.Contains("<h3>Nathan Road</h3>", (string)listing["html"]);

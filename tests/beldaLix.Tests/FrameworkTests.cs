@@ -10,7 +10,8 @@ namespace beldaLix.Tests
         [Fact]
         public void ScreenHasVariablesAndTextsSubstituted()
         {
-            var settings = Phone.Activity == null ? null : (DriversAppSettings)App.Settings;
+            Assert.NotNull(Phone.Activity);
+            var settings = (DriversAppSettings)App.Settings;
             var units = settings.Units;
             try
             {

@@ -40,6 +40,9 @@ namespace beldaLix.Tests
             return reply == "" ? null : JsonValue.Parse(reply);
         }
 
+        /// <summary>A time as the page sends it (Date.toISOString()).</summary>
+        public static string Iso(DateTime t) => t.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss.fffZ", System.Globalization.CultureInfo.InvariantCulture);
+
         /// <summary>Where the device is now (0,0: no position).</summary>
         public static void Location(double lat, double lng)
         {

@@ -6,7 +6,6 @@ namespace beldaLix.Tests
 {
     public class ScreenTests
     {
-        static string Iso(DateTime t) => t.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss.fffZ", CultureInfo.InvariantCulture);
         static string Js(string query) => (string)Phone.Request("/be?" + query)["js"];
 
         static void WithVehicle(string plate, Action test)
@@ -52,7 +51,7 @@ namespace beldaLix.Tests
         {
             try
             {
-                Phone.Request("/be?function=ParkingAssistant&action=MeterCountDownStart&DateTimePickerMeterStart=" + Iso(DateTime.Now) + "&MeterTime=1+HR&MeterAlertTime=15+MIN");
+                Phone.Request("/be?function=ParkingAssistant&action=MeterCountDownStart&DateTimePickerMeterStart=" + Phone.Iso(DateTime.Now) + "&MeterTime=1+HR&MeterAlertTime=15+MIN");
                 Assert.Contains("StartMeterCountdown(new Date(", (string)Phone.Request("/ui?name=ParkingAssistant")["html"]);
                 Phone.Request("/be?function=ParkingAssistant&action=ParkingCountDownStop");
                 Assert.DoesNotContain("StartMeterCountdown(new Date(", (string)Phone.Request("/ui?name=ParkingAssistant")["html"]);

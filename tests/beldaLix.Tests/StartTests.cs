@@ -10,8 +10,6 @@ namespace beldaLix.Tests
 {
     public class StartTests
     {
-        static string Iso(DateTime t) => t.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss.fffZ", CultureInfo.InvariantCulture);
-
         [Fact]
         public void LaunchShowsFirstScreen()
         {
@@ -51,8 +49,8 @@ namespace beldaLix.Tests
             var notifications = (NotificationManager)Phone.Activity.GetSystemService(Context.NotificationService);
             try
             {
-                var reply = Phone.Request("/be?function=ParkingAssistant&action=CarParkCountDownStart&DateTimePickerCarParkStart=" + Iso(DateTime.Now) +
-                    "&DateTimePickerCarParkExpire=" + Iso(DateTime.Now.AddMinutes(60)) + "&CarParkAlertTime=15+MIN&ParkingLevel=B2&ll=22.3,114.17");
+                var reply = Phone.Request("/be?function=ParkingAssistant&action=CarParkCountDownStart&DateTimePickerCarParkStart=" + Phone.Iso(DateTime.Now) +
+                    "&DateTimePickerCarParkExpire=" + Phone.Iso(DateTime.Now.AddMinutes(60)) + "&CarParkAlertTime=15+MIN&ParkingLevel=B2&ll=22.3,114.17");
                 Assert.StartsWith("StartCarparkCountdown(new Date(", (string)reply["js"]);
                 Assert.Equal(2, alarms.Alarms.Count);
 
@@ -64,7 +62,7 @@ namespace beldaLix.Tests
                 alarms.AdvanceClock(TimeSpan.FromMinutes(15));
                 Assert.Equal(App.lang.GetString("STR_PARKING_EXPIRED"), notifications.Shown[1].Text);
 
-                Phone.Request("/be?function=ParkingAssistant&action=CarParkCountDownStart&DateTimePickerCarParkExpire=" + Iso(DateTime.Now.AddHours(2)) + "&CarParkAlertTime=1+HR");
+                Phone.Request("/be?function=ParkingAssistant&action=CarParkCountDownStart&DateTimePickerCarParkExpire=" + Phone.Iso(DateTime.Now.AddHours(2)) + "&CarParkAlertTime=1+HR");
                 Assert.Equal(2, alarms.Alarms.Count);
                 Phone.Request("/be?function=ParkingAssistant&action=ParkingCountDownStop");
                 Assert.Empty(alarms.Alarms);
@@ -79,7 +77,7 @@ namespace beldaLix.Tests
         [Fact]
         public void CarParkExpiryInPastAsksForExpiryDate()
         {
-            var reply = Phone.Request("/be?function=ParkingAssistant&action=CarParkCountDownStart&DateTimePickerCarParkExpire=" + Iso(DateTime.Now.AddMinutes(-5)));
+            var reply = Phone.Request("/be?function=ParkingAssistant&action=CarParkCountDownStart&DateTimePickerCarParkExpire=" + Phone.Iso(DateTime.Now.AddMinutes(-5)));
             Assert.Equal("failed", (string)reply["status"]);
             Assert.Equal("MessageBox('" + Phone.Activity.t("STR_SET_EXPIRE_DATE") + "');", (string)reply["js"]);
         }
