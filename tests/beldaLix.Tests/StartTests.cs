@@ -26,7 +26,10 @@ namespace beldaLix.Tests
             try
             {
                 Assert.Equal("ok", (string)Phone.Request("/be?function=Settings&lang=en-us&RealTimeFuelPrice=on")["status"]);
-                Assert.Contains("<h1>Settings</h1>", (string)Phone.Request("/ui?name=Settings")["html"]);
+                string settings = (string)Phone.Request("/ui?name=Settings")["html"];
+                Assert.Contains("<h1>Settings</h1>", settings);
+                Assert.Contains("<option value=\"en-us\" selected=\"selected\">English</option>", settings.Replace("  ", " "));
+                Assert.Contains(">简体中文</option>", settings);
                 Assert.Equal("Sun", Phone.Activity.GetDayOfWeek(sunday));
                 Assert.Equal("Dec", Phone.Activity.GetMonth(sunday));
 
