@@ -106,8 +106,7 @@ namespace Android.App
         public readonly List<Alarm> Alarms = new List<Alarm>();
         static long offsetMillis;
 
-        /// <summary>The device clock: real time plus what the Device moved it by.</summary>
-        public static DateTime Now => DateTime.Now.AddMilliseconds(offsetMillis);
+        /// <summary>The device clock in ms: real time plus what the Device moved it by.</summary>
         static long NowMillis => DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() + offsetMillis;
 
         public void Set(AlarmType type, long triggerAtMillis, PendingIntent operation)

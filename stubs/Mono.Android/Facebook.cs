@@ -22,8 +22,7 @@ namespace Xamarin.Facebook
 
     public static class FacebookSdk
     {
-        public static bool IsInitialized { get; private set; }
-        public static void SdkInitialize(Context applicationContext) { IsInitialized = true; }
+        public static void SdkInitialize(Context applicationContext) { }
     }
 
     public interface ICallbackManager

@@ -69,7 +69,6 @@ namespace Android.Gms.Maps
         // The user's gestures, made by the Device.
         public void TapMarker(Marker marker) => MarkerClick?.Invoke(this, new MarkerClickEventArgs { Marker = marker });
         public void TapInfoWindow(Marker marker) => InfoWindowClick?.Invoke(this, new InfoWindowClickEventArgs { Marker = marker });
-        public void LongClick(LatLng point) => MapLongClick?.Invoke(this, new MapLongClickEventArgs { Point = point });
     }
 
     public class MapView : Android.Views.View

@@ -44,7 +44,6 @@ namespace Android.Webkit
     public class WebSettings
     {
         public bool JavaScriptEnabled { get; set; }
-        public bool DomStorageEnabled { get; set; }
     }
 
     public class WebView : Android.Views.View
