@@ -1,6 +1,8 @@
 using System;
 using System.Globalization;
+using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Android.App;
 using Android.Content;
 using Xamarin.Facebook.Login;
@@ -17,6 +19,22 @@ namespace beldaLix.Tests
             Assert.Same(activity, App.Activity);
             Assert.Equal("file:///android_asset/index.html", activity.webView.Url);
             Assert.Contains("UI('Home');", activity.webView.Scripts);
+        }
+
+        [Fact]
+        public void ShellLoadsTheScreensLibrariesAndThePickerStyle()
+        {
+            var activity = Phone.Activity;
+            string shell = new StreamReader(activity.Assets.Open("index.html")).ReadToEnd();
+            var scripts = Regex.Matches(shell, "<script src=\"([^\"]+)\"").Select(m => m.Groups[1].Value).ToList();
+            Assert.Contains("https://cdn.jsdelivr.net/npm/dateformat@3.0.3/lib/dateformat.js", scripts);
+            Assert.Contains("https://cdn.jsdelivr.net/npm/jquery-mobile@1.4.1/dist/jquery.mobile.min.js", scripts);
+            Assert.Contains("https://cdn.jsdelivr.net/npm/jquery-lazyload@1.9.7/jquery.lazyload.js", scripts);
+            var standIns = scripts.Where(src => !src.StartsWith("https://")).ToList();
+            Assert.Equal(new[] { "mobiscroll.js", "rgraph.bar.js" }, standIns);
+            foreach (string standIn in standIns)
+                activity.Assets.Open(standIn).Dispose();
+            Assert.Contains(activity.webView.Scripts, s => s.StartsWith("$('<style>').text(") && s.Contains(".ios .dwwl"));
         }
 
         [Fact]
