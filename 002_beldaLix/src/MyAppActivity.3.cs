@@ -174,11 +174,13 @@ namespace beldaLix {
         }
 
         /// <summary>
-        /// Loads the page shell, gives it the picker's stylesheet and shows the first screen, Home.
+        /// Loads the page shell, gives it the picker's stylesheet and the signed-in user (User, '' when
+        /// nobody is), then shows the first screen, Home.
         /// </summary>
         public void InitUI2() {
             webView.LoadUrl("file:///android_asset/index.html");
             Command("$('<style>').text(\"" + GetJsonJS(mobiscroll_css()) + "\").appendTo('head');");
+            Command("User = '" + App.User.Replace("'", @"\'") + "';");
             Command("UI('Home');");
         }
     }

@@ -88,8 +88,8 @@ namespace ApiServer
                 ["value"] = string.Concat(data["Coupons"].AsArray().Select(c => "<li id=\"Coupon_" + c["Id"] + "\"><h3>" + WebUtility.HtmlEncode((string)c["Title"]) + "</h3><p>STR_DETAILS</p></li>"))
             });
             app.MapMethods("/Vote/Place", new[] { "GET", "POST" }, (HttpRequest r) => Vote(r.Query["ll"], r.Query["option"]));
-            app.MapPost("/Api/Data/Backup", async (HttpRequest r) => await Keep("Data/" + r.Query["type"] + "/" + r.Query["uuid"], r, "xml"));
-            app.MapPost("/Api/Account/Backup", async (HttpRequest r) => await Keep("Account/" + r.Query["type"] + "/" + r.Query["uuid"], r, "data"));
+            app.MapPost("/Api/Data/Backup", async (HttpRequest r) => await Keep("Data/" + r.Query["type"] + "/" + r.Query["user"], r, "xml"));
+            app.MapPost("/Api/Account/Backup", async (HttpRequest r) => await Keep("Account/" + r.Query["type"] + "/" + r.Query["user"], r, "data"));
             app.MapMethods("/Api/Account/Signup/Facebook", new[] { "GET", "POST" }, (HttpRequest r) =>
             {
                 Kept["Facebook/" + r.Query["UserId"]] = r.Query["AccessToken"];

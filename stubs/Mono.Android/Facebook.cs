@@ -1,6 +1,7 @@
 // Stand-in for the Facebook SDK (a sign-in service, not rebuilt). Signing in opens the stand-in's
 // sign-in screen; the Device completes or cancels it, and the result reaches the app through the
-// activity's OnActivityResult and the callback manager, as with the real SDK.
+// activity's OnActivityResult and the callback manager, as with the real SDK. A name always signs in
+// as the same user id.
 using System;
 using System.Collections.Generic;
 using Android.App;
@@ -84,7 +85,7 @@ namespace Xamarin.Facebook.Login
             signingIn = null;
             if (name != null)
             {
-                AccessToken.CurrentAccessToken = new AccessToken { UserId = ((uint)name.GetHashCode()).ToString(), Token = Guid.NewGuid().ToString("N") };
+                AccessToken.CurrentAccessToken = new AccessToken { UserId = BitConverter.ToUInt32(System.Security.Cryptography.SHA256.HashData(System.Text.Encoding.UTF8.GetBytes(name)), 0).ToString(), Token = Guid.NewGuid().ToString("N") };
                 Profile.CurrentProfile = new Profile { Name = name };
             }
             Android.OS.Looper.Run(() => activity.DeliverResult(RequestCode, name != null ? Result.Ok : Result.Canceled, new Intent("sign-in")));

@@ -104,18 +104,37 @@ namespace beldaLix.Tests
         }
 
         [Fact]
-        public void FacebookSignInRunsLoginDriverAndCancelDoesNothing()
+        public void FacebookSignInIsKeptBacksUpSettingsAndLogoffClearsIt()
         {
             var scripts = Phone.Activity.webView.Scripts;
-            Phone.Request("/be?function=Facebook&action=Login");
-            Assert.True(LoginManager.Instance.SignInShown);
-            int before = scripts.Count;
-            LoginManager.Instance.CompleteSignIn(null);
-            Assert.Equal(before, scripts.Count);
+            try
+            {
+                Phone.Request("/be?function=Facebook&action=Login");
+                Assert.True(LoginManager.Instance.SignInShown);
+                int before = scripts.Count;
+                LoginManager.Instance.CompleteSignIn(null);
+                Assert.Equal(before, scripts.Count);
 
-            Phone.Request("/be?function=Facebook&action=Login");
-            LoginManager.Instance.CompleteSignIn("Chan Tai Man");
-            Assert.StartsWith("LoginDriver('fb','Chan Tai Man','", scripts.Last());
+                Phone.Request("/be?function=Facebook&action=Login");
+                LoginManager.Instance.CompleteSignIn("Chan Tai Man");
+                var login = Regex.Match(scripts.Last(), "^LoginDriver\\('fb','Chan Tai Man','([0-9]+)','([0-9a-f]+)'\\)$");
+                Assert.True(login.Success);
+                string id = login.Groups[1].Value, token = login.Groups[2].Value;
+                Phone.Request("/be?function=Login&type=fb&name=Chan+Tai+Man&id=" + id + "&token=" + token);
+                var kept = (DriversAppStatus)Table.Load("Status.xml", typeof(DriversAppStatus));
+                Assert.Equal(new[] { "fb", "Chan Tai Man", id, token }, new[] { kept.Login, kept.Name, kept.User, kept.Auth });
+                Assert.Equal("Chan Tai Man", App.Name);
+
+                Phone.Request("/be?function=Settings&lang=zh-hk&RealTimeFuelPrice=on");
+                var clock = System.Diagnostics.Stopwatch.StartNew();
+                while (!ApiServer.Server.Kept.ContainsKey("Account/Settings/" + id) && clock.ElapsedMilliseconds < 5000) System.Threading.Thread.Sleep(50);
+                Assert.Contains("<Language>zh-hk</Language>", ApiServer.Server.Kept["Account/Settings/" + id]);
+
+                Phone.Request("/be?function=Logoff");
+                Assert.Equal("", App.User);
+                Assert.Equal("", ((DriversAppStatus)Table.Load("Status.xml", typeof(DriversAppStatus))).Name);
+            }
+            finally { Phone.CleanStorage("Settings.xml", "Status.xml"); }
         }
     }
 }

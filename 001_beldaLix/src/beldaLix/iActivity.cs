@@ -166,6 +166,16 @@ namespace beldaLix
             string function = GetStringValue("function", q);
             if (function == "Map")
                 return HandleMap(GetStringValue("action", q), GetStringValue("id", q), q);
+            if (function == "Login" || function == "Logoff")
+            {
+                // The page's LoginDriver keeps who signed in; LogoffDriver sends no fields, which clears them.
+                App.Login = GetStringValue("type", q);
+                App.Name = GetStringValue("name", q);
+                App.User = GetStringValue("id", q);
+                App.Auth = GetStringValue("token", q);
+                App.Status.Save();
+                return "{\"status\":\"ok\"}";
+            }
             Intent intent = null;
             if (function == "Url")
                 intent = new Intent(Intent.ActionView, Android.Net.Uri.Parse(GetStringValue("url", q)));
