@@ -212,6 +212,7 @@ $(function(){
 				UIHtml.Append(@"
 <script>
 var NearbyMapType = 'all';
+var bNearbyMapCreated = false;
 
 function MapCallback()
 {
@@ -256,10 +257,10 @@ function SetNearbyMapType(type)
     $('#btnNM' + type).addClass('selected');
 
     if (type == 'traffic' && NearbyMapType != 'traffic'){
-    " + j("/be", "function:'Map',id:'NearbyMap',action:'EnableTraffic',enable:1", "", "") + @"
+    " + j("/be", "function:'Map',id:'NearybyMap',action:'EnableTraffic',enable:1", "", "") + @"
     }
     else if (type != 'traffic' && NearbyMapType == 'traffic'){
-    " + j("/be", "function:'Map',id:'NearbyMap',action:'EnableTraffic',enable:0", "", "") + @"
+    " + j("/be", "function:'Map',id:'NearybyMap',action:'EnableTraffic',enable:0", "", "") + @"
     }
 
     NearbyMapType = type;
@@ -303,6 +304,105 @@ $(function(){
 					string type = entry.Split(' ')[0];
 					IconStyle icon = Icons[entry];
 					UIHtml.Append(@"<li><div class=""btn"+type+@" "+icon.Style+@""" id=""btnNM"+type+@"""><span>STR_TYPE_"+type.ToUpper()+@"</span></div></li>");
+				}
+				UIHtml.Append(@"
+    </ul>
+</div>
+<div class=""pageBody withHeader withoutFooter"">
+    <div data-role=""content"" class=""contentBody"">
+    </div>
+</div>
+");
+			}
+			else if (UI == "Parkings")
+			{
+				UIHtml.Append(@"
+<script>
+var CurrentParkingType = 'all';
+var bParkingsMapCreated = false;
+
+function MapCallback()
+{
+    SetParkingsMapType(CurrentParkingType);
+}
+
+function OnCreateUI()
+{
+    countWrapperWidth('#NearbyMapTypes>ul');
+}
+
+function OnShowUI()
+{
+    if (bParkingsMapCreated)
+    {
+        "+ j("/be", "function:'Map',id:'Parkings',action:'Show'", "") + @"
+        return;
+    }
+
+    " + j("/be", "function:'Map',id:'Parkings',action:'Create',left:0,top:NavigationBarHeight+TypesToolbar,right:0,bottom:0", "") + @"
+
+    setTimeout(function () { /*Delay for google map*/
+        " + j("/be", "function:'Map',id:'Parkings',action:'ShowLocation',ll:'',callback:'MapCallback'", "") + @"
+    }, 1000);
+
+    bParkingsMapCreated = true;
+}
+
+function OnLeaveUI()
+{
+" + j("/be", "function:'Map',id:'Parkings',action:'Hide'", "") + @"
+}
+
+function BackUI()
+{
+    " + j("/be", "function:'Map',id:'Parkings',action:'Remove'", "") + @"
+    return false;
+}
+
+function SetParkingsMapType(type)
+{
+    $('#btnPK' + CurrentParkingType).removeClass('selected');
+    $('#btnPK' + type).addClass('selected');
+    CurrentParkingType = type;
+    " + j("/be", "function:'Map',id:'Parkings',action:'GetMapMarkers',Type:'parking',Subtype:(type == 'all' ? '' : type)", "") + @"
+}
+
+$(function(){
+	$('#btnBackParkings').click(function(){
+		Back();
+	});
+
+    $('#btnPKall').click(function(){
+        SetParkingsMapType('all');
+    });
+");
+				foreach (var entry in ParkingToolbar)
+				{
+					string type = entry.Split(' ')[0];
+					UIHtml.Append(@"
+    $('#btnPK"+type+@"').click(function(){
+        SetParkingsMapType('"+type+@"');
+    });
+");
+				}
+				UIHtml.Append(@"
+});
+</script>
+<div class=""headerWrapper"">
+    <div data-role=""header"" class=""pageHeader"" data-theme=""b"">
+        <div class=""ui-btn ui-btn-a ui-btn-left headerImgBtn headerBtnBack"" id=""btnBackParkings""></div>
+        <h1>STR_PARKINGS</h1>
+    </div>
+</div>
+<div class=""adjacentWrapper shift"" id=""NearbyMapTypes"" style=""-webkit-overflow-scrolling: touch;overflow-x:scroll;"">
+    <ul>
+        <li><div class=""btnall selected"" id=""btnPKall""><span>STR_TYPE_OVERVIEW</span></div></li>
+");
+				foreach (var entry in ParkingToolbar)
+				{
+					string type = entry.Split(' ')[0];
+					IconStyle icon = Icons[entry];
+					UIHtml.Append(@"<li><div class=""btn"+type+@" "+icon.Style+@""" id=""btnPK"+type+@"""><span>STR_"+type.ToUpper()+@"</span></div></li>");
 				}
 				UIHtml.Append(@"
     </ul>
@@ -3644,6 +3744,10 @@ $(function(){
         VotePlace($(this).children().attr('id'), 1);
     });
 
+    $('#btnHomeNearbyMap').click(function(){
+        UI('NearbyMap');
+    });
+
     $('#btnHomeTabBar01').click(function(){
         UI('Coupons', 'UI2');
     });
@@ -3670,7 +3774,7 @@ $(function(){
                 <li id=""btnHomeVehicle""><h3 id=""HomeVehicle""></h3><p>STR_EDIT_CAR</p></li>
             </ul>
             <p id=""RunningText""></p>
-            <h3>STR_PLACES_NEARBY</h3>
+            <h3>STR_PLACES_NEARBY<div class=""ui-btn headerImgBtn ui-btn-right headerBtnMap"" id=""btnHomeNearbyMap""></div></h3>
             <ul data-role=""listview"" class=""plainListView thumbListView withRightItems"" id=""NearbyListing"">
             </ul>
         </div>

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Android.Gms.Maps;
 using Android.Gms.Maps.Model;
@@ -81,6 +82,45 @@ namespace beldaLix.Tests
             {
                 Phone.Request("/be?function=Map&id=TestMap&action=Remove");
             }
+        }
+
+        [Fact]
+        public void ParkingsMapShowsChosenSubtypeAndNearbyMapTogglesItsTraffic()
+        {
+            var activity = Phone.Activity;
+            Phone.Location(22.3193, 114.1694);
+            string parkings = (string)Phone.Request("/ui?name=Parkings")["html"];
+            Assert.Contains("id=\"btnPKmeter\"", parkings);
+            string type = Regex.Match(parkings, "id:'Parkings',action:'GetMapMarkers',Type:'(\\w+)'").Groups[1].Value;
+            Phone.Request("/be?function=Map&id=Parkings&action=Create&left=0&top=94&right=0&bottom=0");
+            GoogleMap map = activity.mapViews["Parkings"].googleMap;
+            try
+            {
+                Phone.Request("/be?function=Map&id=Parkings&action=ShowLocation&ll=22.3193,114.1694");
+                Phone.Request("/be?function=Map&id=Parkings&action=GetMapMarkers&Type=" + type + "&Subtype=meter");
+                WaitFor(() => map.Markers.Count == 1);
+                Assert.Equal(new[] { "Argyle Street Meters" }, map.Markers.Select(m => m.Title));
+                Phone.Request("/be?function=Map&id=Parkings&action=GetMapMarkers&Type=" + type + "&Subtype=carpark");
+                WaitFor(() => map.Markers.Count == 1 && map.Markers[0].Title != "Argyle Street Meters");
+                Assert.Equal(new[] { "Mong Kok Car Park" }, map.Markers.Select(m => m.Title));
+            }
+            finally { Phone.Request("/be?function=Map&id=Parkings&action=Remove"); }
+
+            string nearby = (string)Phone.Request("/ui?name=NearbyMap")["html"];
+            Assert.Contains("var bNearbyMapCreated = false;", nearby);
+            string created = Regex.Match(nearby, "id:'(\\w+)',action:'Create'").Groups[1].Value;
+            var toggles = Regex.Matches(nearby, "id:'(\\w+)',action:'EnableTraffic',enable:([01])").ToList();
+            Phone.Request("/be?function=Map&id=" + created + "&action=Create");
+            try
+            {
+                foreach (var toggle in toggles)
+                {
+                    Phone.Request("/be?function=Map&id=" + toggle.Groups[1].Value + "&action=EnableTraffic&enable=" + toggle.Groups[2].Value);
+                    Assert.Equal(toggle.Groups[2].Value == "1", activity.mapViews[created].googleMap.TrafficEnabled);
+                }
+                Assert.Equal(2, toggles.Count);
+            }
+            finally { Phone.Request("/be?function=Map&id=" + created + "&action=Remove"); }
         }
 
         static void WaitFor(Func<bool> condition)
