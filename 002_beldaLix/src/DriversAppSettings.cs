@@ -13,7 +13,7 @@ namespace beldaLix {
             None = -1,
             Imperial = 0,
             USCustomary = 1,
-            Metric = 2
+            Metric = Imperial
         };
 
         /// <summary>

@@ -648,7 +648,7 @@ namespace beldaLix
 								string lowestPrice = (prices2[0] != "") ? prices2[0] : "-.--";
 								string lastUpdated = (prices2[0] != "") ? prices2[1] : "-";
 
-								double distanceToCenter = GPS.Distance(Lat, Lng, place.Lat, place.Lng, DistanceType.Miles);
+								double distanceToCenter = GPS.Distance(Lat, Lng, place.Lat, place.Lng, DistanceType.Kilometers);
 
 								int voteLeft = 0;
 								int voteRight = 0;
@@ -800,6 +800,7 @@ namespace beldaLix
 							for (int i = vehicle.FuelConsumptions.Count - 1; i >= 0 ; i--) 
 							{
 								FuelConsumption fuelConsumption = vehicle.FuelConsumptions[i];
+								fuelConsumption.mpg = 0;
 
 								double odometer = 0;
 								double.TryParse(fuelConsumption.Odometer, out odometer);
@@ -815,6 +816,8 @@ namespace beldaLix
 									else
 									{
 										if (odometer > lastTotalDistance && updateMPG > 0) fuelConsumption.mpg = (odometer - lastTotalDistance) / updateMPG;
+										lastTotalDistance = odometer;
+										updateMPG = 0;
 									}
 								}
 							}
@@ -871,7 +874,7 @@ namespace beldaLix
 							sbJs.Append(GetJsonJS(sbHtml.ToString()));
 							sbJs.Append(@""",""js"":""");
 							sbJs.Append("$('#FuelConsumptionTotalSaleAvgMPG').text('" + ((totalMPG != 0) ? string.Format("{0:0.0}", totalMPG) : "-") + "');" +
-								"$('#FuelConsumptionItems').text('" + vehicle.FuelConsumptions.Count + "');$('#FuelConsumptionAmount').text('" + totalUnit + "');$('#FuelConsumptionTotalSale').text('" + totalSale.ToString("0.##") + "');");
+								"$('#FuelConsumptionItems').text('" + vehicle.FuelConsumptions.Count + "');$('#FuelConsumptionAmount').text('" + totalUnit.ToString("0.##") + "');$('#FuelConsumptionTotalSale').text('" + totalSale.ToString("0.##") + "');");
 							sbJs.Append(@"""}");
 						}
 						else
@@ -1260,7 +1263,7 @@ namespace beldaLix
 							sbJs.Append(GetJsonJS(sbHtml.ToString()));
 							sbJs.Append(@""",""js"":""");
 							sbJs.Append(@"$('#MaintenanceItems').text('" + vehicle.Maintenances.Count + @"');");
-							sbJs.Append(@"$('#MaintenanceAmount').text('" + totalAmount + @"');");
+							sbJs.Append(@"$('#MaintenanceAmount').text('" + totalAmount.ToString("0.##") + @"');");
 							sbJs.Append(@"""}");
 						}
 						else
@@ -1479,7 +1482,7 @@ namespace beldaLix
 						sbJs.Append("$('#ReportsExpenseMisc').text('" + totalMiscExpense + "');");
 						sbJs.Append("$('#ReportsTotalExpense').text('" + totalExpense + "');");
 						sbJs.Append("$('#ReportsTotalFuelExpense').text('" + totalFuelExpense + "');");
-						sbJs.Append("$('#ReportsTotalFuelAmount').text('" + totalFuelLitre + "');");
+						sbJs.Append("$('#ReportsTotalFuelAmount').text('" + totalFuelLitre.ToString("0.##") + "');");
 						sbJs.Append("$('#ReportsTotalDistanceDriven').text('" + ((totalDistance > 0) ? totalDistance.ToString("0.##") : "--") + "');");
 						sbJs.Append("$('#ReportsAvgKMPerL').text('" + ((kmperlitre > 0) ? kmperlitre.ToString("0.##") : "--") + "');");
 						sbJs.Append("$('#ReportsAvgCostPerKM').text('" + ((pricePerKm > 0m) ? pricePerKm.ToString("0.##") : "--") + "');");
@@ -1726,7 +1729,7 @@ namespace beldaLix
 												if (place.Url != "") i += "u";			// has url
 												i += "d";								// (d)rive
 
-                                                double MilesFromCenter = GPS.Distance(Lat, Lng, place.Lat, place.Lng, DistanceType.Miles);
+                                                double MilesFromCenter = GPS.Distance(Lat, Lng, place.Lat, place.Lng, DistanceType.Kilometers);
                                                 string Meter = String.Format("{0:0.0}", Math.Truncate(KmMiles(MilesFromCenter) * 10) / 10);
                                                 string MeterTitle = t("STR_KM_MILE");
                                                 if ((int)(App.Settings as DriversAppSettings).Units == 0 && MilesFromCenter < 1)

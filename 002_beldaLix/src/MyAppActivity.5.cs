@@ -3846,7 +3846,7 @@ function StopCountdown()
 $(function(){
     $('#btnCarParkStart').click(function(){
         $('#DateTimePickerCarParkStart').val(new Date().toISOString());
-        $('#DateTimePickerCarParkExpire').val(new Date($('#CarParkExpire').val()).toISOString());
+        $('#DateTimePickerCarParkExpire').val($('#CarParkExpire').val() == '' ? '' : new Date($('#CarParkExpire').val()).toISOString());
         " + j("/be?function=ParkingAssistant&action=CarParkCountDownStart&\" + $('#ParkingCarParkForm').serialize() + \"", "", "") + @"
     });
     $('#btnMeterStart').click(function(){
@@ -4104,7 +4104,7 @@ $(function(){
                     <li><h3>STR_MESSAGE</h3><input name=""Note"" value=""VAR_NOTE"" type=""text""/></li>
                 </ul>
             </form>
-            <div class=""ui-btn"" id=""btnDelete" + record + @""">STR_DELETE</div>
+            " + (tid != -1 ? @"<div class=""ui-btn"" id=""btnDelete" + record + @""">STR_DELETE</div>" : "") + @"
         </div>
     </div>
 </div>

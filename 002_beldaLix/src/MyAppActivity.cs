@@ -292,8 +292,9 @@ namespace beldaLix
         }
 
         /// <summary>
-        /// Any setting other than Metric, including Imperial, chooses the mile, mph, gallon and mpg
-        /// strings, whereas KmMiles converts distances only for USCustomary.
+        /// Metric, which is Imperial (the units every country but US and CA gets), chooses the km,
+        /// km/h, litre and km/l strings; USCustomary, the only setting KmMiles converts for, and
+        /// None choose mile, mph, gallon and mpg.
         /// </summary>
         public override string t(string code)
         {

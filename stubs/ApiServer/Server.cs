@@ -96,7 +96,7 @@ namespace ApiServer
                 return Results.Json(new { status = "ok" });
             });
             app.MapGet("/Api/UI/Place/Details", (HttpRequest r) => Results.Content(PlaceDetails(r), "text/html"));
-            app.MapGet("/Api/UI/Coupons/{id}", (string id) => Results.Content(Page(data["Coupons"].AsArray().Where(c => (string)c["Id"] == id).Select(c => "<h1>" + WebUtility.HtmlEncode((string)c["Title"]) + "</h1><p>" + WebUtility.HtmlEncode((string)c["Text"]) + "</p>")), "text/html"));
+            app.MapGet("/Api/UI/Coupons/{id}", (string id) => Results.Content(Page(data["Coupons"].AsArray().Where(c => "Coupon_" + c["Id"] == id).Select(c => "<h1>" + WebUtility.HtmlEncode((string)c["Title"]) + "</h1><p>" + WebUtility.HtmlEncode((string)c["Text"]) + "</p>")), "text/html"));
             app.MapGet("/Api/UI/Insurance/HK_Android", () => Results.Content(Page(new[] { "<h1>STR_AUTO_INSURANCE</h1>" }.Concat(data["Insurance"].AsArray().Select(i => "<h3>" + WebUtility.HtmlEncode((string)i["Company"]) + "</h3><p>" + WebUtility.HtmlEncode((string)i["Text"]) + "</p><p>" + i["Phone"] + "</p>"))), "text/html"));
             app.MapPost("/Upload", async (HttpRequest r) => Results.Content(await Upload(r), "application/xml"));
         }

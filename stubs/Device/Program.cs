@@ -6,6 +6,7 @@ using System.Globalization;
 using System.Text.Json;
 using System.Linq;
 using System.Net;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Android.App;
@@ -74,7 +75,8 @@ static class Device
         {
             var ll = a[1].Split(',').Select(x => double.Parse(x, CultureInfo.InvariantCulture)).ToArray();
             Looper.Run(() => map.MoveCamera(CameraUpdateFactory.NewLatLngZoom(new LatLng(ll[0], ll[1]), float.Parse(a[2], CultureInfo.InvariantCulture))));
-            Thread.Sleep(500);
+            // The markers the move asks for are fetched on the activity's marker thread; wait for it to end.
+            (typeof(MyAppActivity).GetField("thread", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(activity) as Thread)?.Join(15000);
         }
         else if (a[0] == "marker") Looper.Run(() => map.TapMarker(map.Markers[int.Parse(a[1])]));
         else if (a[0] == "info") Looper.Run(() => map.TapInfoWindow(map.Markers[int.Parse(a[1])]));
@@ -86,7 +88,7 @@ static class Device
     /// <summary>A script run in the page; a screen it opens is asked for as the page would.</summary>
     static void PageRuns(string script)
     {
-        Console.WriteLine("page runs: " + (script.Length > 300 ? script.Substring(0, 300) + "..." : script));
+        Console.WriteLine("page runs: " + script);
         foreach (Match m in Regex.Matches(script, @"\bUI(?:Replace)?\('([^']*)'(?:\s*,\s*'?([^',)]*)'?)?(?:\s*,\s*'?([^',)]*)'?)?\)"))
             ShowScreen(m.Groups[1].Value, m.Groups[2].Value, m.Groups[3].Value);
     }

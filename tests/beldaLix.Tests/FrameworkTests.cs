@@ -16,17 +16,18 @@ namespace beldaLix.Tests
             try
             {
                 Phone.Request("/be?function=VehicleEdit&action=save&LicensePlate=UI1&Make=BMW");
-                settings.Units = DriversAppSettings.MeasurementUnits.Metric;
-                string metric = (string)Phone.Request("/ui?name=VehicleEdit&key1=UI1")["html"];
+                // Imperial, the units every country but US and CA gets, is the metric system here.
                 settings.Units = DriversAppSettings.MeasurementUnits.Imperial;
-                string imperial = (string)Phone.Request("/ui?name=VehicleEdit&key1=UI1")["html"];
+                string metric = (string)Phone.Request("/ui?name=VehicleEdit&key1=UI1")["html"];
+                settings.Units = DriversAppSettings.MeasurementUnits.USCustomary;
+                string usCustomary = (string)Phone.Request("/ui?name=VehicleEdit&key1=UI1")["html"];
 
                 Assert.Contains("value=\"BMW\" selected=\"selected\">", metric);
                 Assert.Contains("value=\"Audi\" >", metric);
                 Assert.DoesNotContain("VAR_", metric);
                 Assert.DoesNotContain("STR_", metric);
                 Assert.Contains("<small>" + App.lang.GetString("STR_KM") + "</small>", metric);
-                Assert.Contains("<small>" + App.lang.GetString("STR_MILE") + "</small>", imperial);
+                Assert.Contains("<small>" + App.lang.GetString("STR_MILE") + "</small>", usCustomary);
             }
             finally
             {

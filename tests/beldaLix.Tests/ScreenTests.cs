@@ -43,6 +43,7 @@ namespace beldaLix.Tests
                 Assert.DoesNotContain("VAR_", html);
                 Assert.Contains(field, html);
                 Assert.Contains(other, html);
+                Assert.DoesNotContain("id=\"btnDelete", html);
             });
         }
 
@@ -60,20 +61,28 @@ namespace beldaLix.Tests
         }
 
         [Fact]
-        public void FuelRateOnlyForFullTankAfterEarlierFullTank()
+        public void FuelRateForEachStretchBetweenFullTanks()
         {
             WithVehicle("FUEL1", () =>
             {
                 string save = "/be?function=FuelConsumptionEdit&action=save&id=-1&LicensePlate=FUEL1&TotalSale=100";
-                Phone.Request(save + "&FuelConsumptionDate=2026-11-01T08:00:00.000Z&Odometer=1000&FullTank=no&FuelAmount=10");
-                Phone.Request(save + "&FuelConsumptionDate=2026-11-05T08:00:00.000Z&Odometer=1100&FullTank=yes&FuelAmount=20");
-                Phone.Request(save + "&FuelConsumptionDate=2026-11-09T08:00:00.000Z&Odometer=1300&FullTank=no&FuelAmount=15");
-                Phone.Request(save + "&FuelConsumptionDate=2026-11-12T08:00:00.000Z&Odometer=1500&FullTank=yes&FuelAmount=25");
+                Phone.Request(save + "&FuelConsumptionDate=2026-11-01T08:00:00.000Z&Odometer=9800&FullTank=no&FuelAmount=10");
+                Phone.Request(save + "&FuelConsumptionDate=2026-11-05T08:00:00.000Z&Odometer=10000&FullTank=yes&FuelAmount=40.1");
+                Phone.Request(save + "&FuelConsumptionDate=2026-11-09T08:00:00.000Z&Odometer=10500&FullTank=yes&FuelAmount=35.2");
+                Phone.Request(save + "&FuelConsumptionDate=2026-11-12T08:00:00.000Z&Odometer=11100&FullTank=yes&FuelAmount=40");
 
-                string html = (string)Phone.Request("/be?function=FuelConsumptionListing&LicensePlate=FUEL1")["html"];
-                string rate = "</strong> " + Phone.Activity.t("STR_KMPERL_MGA");
-                Assert.Contains("<h3>25 <small>", html);
-                Assert.Contains("<strong>10.0" + rate, html);
+                var listing = Phone.Request("/be?function=FuelConsumptionListing&LicensePlate=FUEL1");
+                string html = (string)listing["html"], rate = "</strong> " + App.lang.GetString("STR_KMPERL");
+                Assert.Contains("<h3>40 <small>" + App.lang.GetString("STR_LITER") + "</small>", html);
+                Assert.Contains("<strong>15.0" + rate, html);
+                Assert.Contains("<strong>14.2" + rate, html);
+                Assert.Equal(2, html.Split("<strong>-" + rate).Length - 1);
+                Assert.Contains("$('#FuelConsumptionAmount').text('125.3');", (string)listing["js"]);
+
+                // The newest fill, edited to not full, loses its figure.
+                Phone.Request(save.Replace("id=-1", "id=0") + "&FuelConsumptionDate=2026-11-12T08:00:00.000Z&Odometer=11100&FullTank=no&FuelAmount=40");
+                html = (string)Phone.Request("/be?function=FuelConsumptionListing&LicensePlate=FUEL1")["html"];
+                Assert.DoesNotContain("<strong>15.0" + rate, html);
                 Assert.Equal(3, html.Split("<strong>-" + rate).Length - 1);
             });
         }
@@ -83,13 +92,13 @@ namespace beldaLix.Tests
         {
             WithVehicle("SUM1", () =>
             {
-                foreach (string amount in new[] { "120.5", "abc", "30" })
+                foreach (string amount in new[] { "120.1", "abc", "30.2" })
                 {
                     Phone.Request("/be?function=ExpenseEdit&action=save&id=-1&LicensePlate=SUM1&ExpenseDate=2026-12-01T08:00:00.000Z&Category=Toll&Amount=" + amount);
                     Phone.Request("/be?function=MaintenanceEdit&action=save&id=-1&LicensePlate=SUM1&MaintenanceDate=2026-12-01T08:00:00.000Z&Category=Tires&Amount=" + amount);
                 }
-                Assert.Equal("$('#ExpenseItems').text('3');$('#ExpenseAmount').text('150.5');", Js("function=ExpenseListing&LicensePlate=SUM1"));
-                Assert.Equal("$('#MaintenanceItems').text('3');$('#MaintenanceAmount').text('150.5');", Js("function=MaintenanceListing&LicensePlate=SUM1"));
+                Assert.Equal("$('#ExpenseItems').text('3');$('#ExpenseAmount').text('150.3');", Js("function=ExpenseListing&LicensePlate=SUM1"));
+                Assert.Equal("$('#MaintenanceItems').text('3');$('#MaintenanceAmount').text('150.3');", Js("function=MaintenanceListing&LicensePlate=SUM1"));
             });
         }
 
@@ -98,9 +107,9 @@ namespace beldaLix.Tests
         {
             WithVehicle("REP1", () =>
             {
-                string fuel = "/be?function=FuelConsumptionEdit&action=save&id=-1&LicensePlate=REP1&FullTank=yes&FuelAmount=20&TotalSale=300";
-                Phone.Request(fuel + "&FuelConsumptionDate=2026-10-20T08:00:00.000Z&Odometer=900");
-                Phone.Request(fuel + "&FuelConsumptionDate=2026-11-03T08:00:00.000Z&Odometer=1000");
+                string fuel = "/be?function=FuelConsumptionEdit&action=save&id=-1&LicensePlate=REP1&FullTank=yes&TotalSale=300";
+                Phone.Request(fuel + "&FuelConsumptionDate=2026-10-20T08:00:00.000Z&Odometer=900&FuelAmount=20");
+                Phone.Request(fuel + "&FuelConsumptionDate=2026-11-03T08:00:00.000Z&Odometer=1000&FuelAmount=40.1");
                 Phone.Request("/be?function=ExpenseEdit&action=save&id=-1&LicensePlate=REP1&ExpenseDate=2026-11-10T08:00:00.000Z&Category=Parking&Amount=50");
                 Phone.Request("/be?function=ExpenseEdit&action=save&id=-1&LicensePlate=REP1&ExpenseDate=2026-10-10T08:00:00.000Z&Category=Parking&Amount=70");
 
@@ -110,8 +119,10 @@ namespace beldaLix.Tests
                 Assert.Contains("$('#ReportsTotalExpense').text('350');", november);
                 Assert.Contains("$('#ReportsTotalDistanceDriven').text('--');", november);
 
-                Phone.Request(fuel + "&FuelConsumptionDate=2026-11-20T08:00:00.000Z&Odometer=1250");
-                Assert.Contains("$('#ReportsTotalDistanceDriven').text('250');", Js("function=Reports&LicensePlate=REP1&ReportDate=2026-11-01T00:00:00.000Z"));
+                Phone.Request(fuel + "&FuelConsumptionDate=2026-11-20T08:00:00.000Z&Odometer=1250&FuelAmount=35.2");
+                november = Js("function=Reports&LicensePlate=REP1&ReportDate=2026-11-01T00:00:00.000Z");
+                Assert.Contains("$('#ReportsTotalDistanceDriven').text('250');", november);
+                Assert.Contains("$('#ReportsTotalFuelAmount').text('75.3');", november);
             });
         }
     }

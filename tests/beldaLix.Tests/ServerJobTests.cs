@@ -21,7 +21,7 @@ namespace beldaLix.Tests
             string listing = Html("function=Nearby&type=&force=1");
             Assert.True(listing.IndexOf("Mong Kok Car Park") < listing.IndexOf("Kwong Wah Hospital"));
             Assert.DoesNotContain("Central Car Park", listing);
-            Assert.Contains("<small class=\"meterIndicator\">88 <span>" + Phone.Activity.t("STR_M") + "</span></small>", listing);
+            Assert.Contains("<small class=\"meterIndicator\">142 <span>" + Phone.Activity.t("STR_M") + "</span></small>", listing);
             Assert.Contains("id=\"Place_Vote_22_319300_114_169400\" style=\"height: 80%;\"", listing);
 
             Phone.Request("/be?function=Vote&type=Place&ll=22.319300,114.169400&option=1");
@@ -40,6 +40,7 @@ namespace beldaLix.Tests
             Phone.Location(22.3193, 114.1694);
             string premium = Html("function=GasPrices&grade=Premium");
             Assert.Contains("<span class=\"price\">$31.05</span>", premium);
+            Assert.Contains("<small class=\"meterIndicator\">0.8 <span>" + App.lang.GetString("STR_KM") + "</span></small>", premium);
             Assert.True(premium.IndexOf("Caltex Yau Ma Tei") < premium.IndexOf("Esso Tai Kok Tsui"));
             Assert.Contains("<span class=\"price\">$27.05</span>", Html("function=GasPrices&grade=Diesel"));
 
@@ -173,6 +174,7 @@ namespace beldaLix.Tests
             string coupons = Html("function=Coupons");
             Assert.Contains("<li id=\"Coupon_C1\"><h3>10% off car wash</h3><p>" + Phone.Activity.t("STR_DETAILS") + "</p></li>", coupons);
             Assert.Contains("Coupon_C2", coupons);
+            Assert.Contains("<h1>10% off car wash</h1>", (string)Phone.Request("/ui?name=/Api/UI/Coupons/Coupon_C1")["html"]);
         }
 
         [Fact]
