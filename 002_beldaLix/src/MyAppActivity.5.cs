@@ -14,8 +14,11 @@ namespace beldaLix
 		{
 			StringBuilder UIHtml = new StringBuilder();
 
-			if (UI == "GasStations")
+			if (UI == "GasStations" || UI == "Parkings")
 			{
+				// Parkings is the same map screen for parking places, without the gas prices tab bar.
+				bool bGasStations = UI == "GasStations";
+				List<string> toolbar = bGasStations ? GasStationToolbar : ParkingToolbar;
 				UIHtml.Append(@"
 <script>
 var CurrentGSType = 'all';
@@ -38,14 +41,14 @@ function OnShowUI()
 {
     if (bMapCreated)
     {
-        "+ j("/be", "function:'Map',id:'GasStations',action:'Show'", "") + @"
+        "+ j("/be", "function:'Map',id:'" + UI + "',action:'Show'", "") + @"
         return;
     }
 
-    " + j("/be", "function:'Map',id:'GasStations',action:'Create',left:0,top:NavigationBarHeight+TypesToolbar,right:0,bottom:FooterHeight", "") + @"
+    " + j("/be", "function:'Map',id:'" + UI + "',action:'Create',left:0,top:NavigationBarHeight+TypesToolbar,right:0,bottom:" + (bGasStations ? "FooterHeight" : "0"), "") + @"
 
     setTimeout(function () { /*Delay for google map*/
-        " + j("/be", "function:'Map',id:'GasStations',action:'ShowLocation',ll:'',callback:'MapCallback'", "") + @"
+        " + j("/be", "function:'Map',id:'" + UI + "',action:'ShowLocation',ll:'',callback:'MapCallback'", "") + @"
     }, 1000);
 
     bMapCreated = true;
@@ -53,12 +56,12 @@ function OnShowUI()
 
 function OnLeaveUI()
 {
-" + j("/be", "function:'Map',id:'GasStations',action:'Hide'", "") + @"
+" + j("/be", "function:'Map',id:'" + UI + "',action:'Hide'", "") + @"
 }
 
 function BackUI()
 {
-    " + j("/be", "function:'Map',id:'GasStations',action:'Remove'", "") + @"
+    " + j("/be", "function:'Map',id:'" + UI + "',action:'Remove'", "") + @"
     return false;
 }
 
@@ -70,7 +73,7 @@ function SetGasStationsMapType(type)
     var subtype = type;
     if (subtype == 'all')
         subtype = '';
-    " + j("/be", "function:'Map',id:'GasStations',action:'GetMapMarkers',Type:'gasstation',Subtype:subtype", "") + @"
+    " + j("/be", "function:'Map',id:'" + UI + "',action:'GetMapMarkers',Type:'" + (bGasStations ? "gasstation" : "parking") + "',Subtype:subtype", "") + @"
 }
 
 $(function(){
@@ -86,7 +89,7 @@ $(function(){
         SetGasStationsMapType('all');
     });
 ");
-				foreach (var entry in GasStationToolbar)
+				foreach (var entry in toolbar)
 				{
 					string type = entry.Split(' ')[0];
 					UIHtml.Append(@"
@@ -101,14 +104,14 @@ $(function(){
 <div class=""headerWrapper"">
     <div data-role=""header"" class=""pageHeader"" data-theme=""b"">
         <div class=""ui-btn ui-btn-a ui-btn-left headerImgBtn headerBtnBack"" id=""btnBackGasStations""></div>
-        <h1>STR_GASSTATIONS</h1>
+        <h1>" + (bGasStations ? "STR_GASSTATIONS" : "STR_PARKINGS") + @"</h1>
     </div>
 </div>
 <div class=""adjacentWrapper shift"" id=""NearbyMapTypes"" style=""-webkit-overflow-scrolling: touch;overflow-x:scroll;"">
     <ul>
         <li><div class=""btnall selected"" id=""btnGSall""><span>STR_TYPE_OVERVIEW</span></div></li>
 ");
-				foreach (var entry in GasStationToolbar)
+				foreach (var entry in toolbar)
 				{
 					string type = entry.Split(' ')[0];
 					IconStyle icon = Icons[entry];
@@ -117,10 +120,13 @@ $(function(){
 				UIHtml.Append(@"
     </ul>
 </div>
-<div class=""pageBody withHeader withFooter"">
+<div class=""pageBody withHeader " + (bGasStations ? "withFooter" : "withoutFooter") + @""">
     <div data-role=""content"" class=""contentBody"">
     </div>
 </div>
+");
+				if (bGasStations)
+					UIHtml.Append(@"
 <footer>
     <div class=""footerTabBar two gasStation"">
         <ul>
@@ -304,105 +310,6 @@ $(function(){
 					string type = entry.Split(' ')[0];
 					IconStyle icon = Icons[entry];
 					UIHtml.Append(@"<li><div class=""btn"+type+@" "+icon.Style+@""" id=""btnNM"+type+@"""><span>STR_TYPE_"+type.ToUpper()+@"</span></div></li>");
-				}
-				UIHtml.Append(@"
-    </ul>
-</div>
-<div class=""pageBody withHeader withoutFooter"">
-    <div data-role=""content"" class=""contentBody"">
-    </div>
-</div>
-");
-			}
-			else if (UI == "Parkings")
-			{
-				UIHtml.Append(@"
-<script>
-var CurrentParkingType = 'all';
-var bParkingsMapCreated = false;
-
-function MapCallback()
-{
-    SetParkingsMapType(CurrentParkingType);
-}
-
-function OnCreateUI()
-{
-    countWrapperWidth('#NearbyMapTypes>ul');
-}
-
-function OnShowUI()
-{
-    if (bParkingsMapCreated)
-    {
-        "+ j("/be", "function:'Map',id:'Parkings',action:'Show'", "") + @"
-        return;
-    }
-
-    " + j("/be", "function:'Map',id:'Parkings',action:'Create',left:0,top:NavigationBarHeight+TypesToolbar,right:0,bottom:0", "") + @"
-
-    setTimeout(function () { /*Delay for google map*/
-        " + j("/be", "function:'Map',id:'Parkings',action:'ShowLocation',ll:'',callback:'MapCallback'", "") + @"
-    }, 1000);
-
-    bParkingsMapCreated = true;
-}
-
-function OnLeaveUI()
-{
-" + j("/be", "function:'Map',id:'Parkings',action:'Hide'", "") + @"
-}
-
-function BackUI()
-{
-    " + j("/be", "function:'Map',id:'Parkings',action:'Remove'", "") + @"
-    return false;
-}
-
-function SetParkingsMapType(type)
-{
-    $('#btnPK' + CurrentParkingType).removeClass('selected');
-    $('#btnPK' + type).addClass('selected');
-    CurrentParkingType = type;
-    " + j("/be", "function:'Map',id:'Parkings',action:'GetMapMarkers',Type:'parking',Subtype:(type == 'all' ? '' : type)", "") + @"
-}
-
-$(function(){
-	$('#btnBackParkings').click(function(){
-		Back();
-	});
-
-    $('#btnPKall').click(function(){
-        SetParkingsMapType('all');
-    });
-");
-				foreach (var entry in ParkingToolbar)
-				{
-					string type = entry.Split(' ')[0];
-					UIHtml.Append(@"
-    $('#btnPK"+type+@"').click(function(){
-        SetParkingsMapType('"+type+@"');
-    });
-");
-				}
-				UIHtml.Append(@"
-});
-</script>
-<div class=""headerWrapper"">
-    <div data-role=""header"" class=""pageHeader"" data-theme=""b"">
-        <div class=""ui-btn ui-btn-a ui-btn-left headerImgBtn headerBtnBack"" id=""btnBackParkings""></div>
-        <h1>STR_PARKINGS</h1>
-    </div>
-</div>
-<div class=""adjacentWrapper shift"" id=""NearbyMapTypes"" style=""-webkit-overflow-scrolling: touch;overflow-x:scroll;"">
-    <ul>
-        <li><div class=""btnall selected"" id=""btnPKall""><span>STR_TYPE_OVERVIEW</span></div></li>
-");
-				foreach (var entry in ParkingToolbar)
-				{
-					string type = entry.Split(' ')[0];
-					IconStyle icon = Icons[entry];
-					UIHtml.Append(@"<li><div class=""btn"+type+@" "+icon.Style+@""" id=""btnPK"+type+@"""><span>STR_"+type.ToUpper()+@"</span></div></li>");
 				}
 				UIHtml.Append(@"
     </ul>

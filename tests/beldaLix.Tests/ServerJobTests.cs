@@ -91,7 +91,7 @@ namespace beldaLix.Tests
             var activity = Phone.Activity;
             Phone.Location(22.3193, 114.1694);
             string parkings = (string)Phone.Request("/ui?name=Parkings")["html"];
-            Assert.Contains("id=\"btnPKmeter\"", parkings);
+            Assert.Contains("id=\"btnGSmeter\"", parkings);
             string type = Regex.Match(parkings, "id:'Parkings',action:'GetMapMarkers',Type:'(\\w+)'").Groups[1].Value;
             Phone.Request("/be?function=Map&id=Parkings&action=Create&left=0&top=94&right=0&bottom=0");
             GoogleMap map = activity.mapViews["Parkings"].googleMap;
