@@ -2492,7 +2492,7 @@ $(function(){
                 <small>STR_MINUTE</small>
             </li>
         </ul>
-        <small class=""listDesc""><strong>STR_LASTUPDATE</strong> <span id=""LastUpdatedTime""></span><dev id=""LastUpdatedDate"">-</div></small>
+        <small class=""listDesc""><strong>STR_LASTUPDATE</strong> <span id=""LastUpdatedTime""></span><dev id=""LastUpdatedDate"">-</dev></small>
 
     </div>
 </div>
@@ -2751,7 +2751,7 @@ $(function(){
 ");
 				}
 				UIHtml.Append(@"
-        <small class=""listDesc""><strong>STR_LASTUPDATE</strong> <span id=""LastUpdatedTime""></span><dev id=""LastUpdatedDate"">-</div></small>
+        <small class=""listDesc""><strong>STR_LASTUPDATE</strong> <span id=""LastUpdatedTime""></span><dev id=""LastUpdatedDate"">-</dev></small>
     </div>
   </div>
 ");
@@ -3020,7 +3020,7 @@ $(function(){
 					UIHtml.Append(@"</ul>");
 				}
 				UIHtml.Append(@"
-            <small class=""listDesc"" style=""margin-top:10px;""><strong>STR_LASTUPDATE</strong> <span id=""LastUpdatedTime""></span><dev id=""LastUpdatedDate"">-</div></small>
+            <small class=""listDesc"" style=""margin-top:10px;""><strong>STR_LASTUPDATE</strong> <span id=""LastUpdatedTime""></span><dev id=""LastUpdatedDate"">-</dev></small>
         </div>
     </div>
 </div>
@@ -3381,7 +3381,7 @@ $(function(){
             <div class=""ui-li ui-li-divider ui-bar-b"">STR_PLACES_NEARBY</div>
                     <ul id=""snapshots"" class=""thumbScreenWrapper"">
                     </ul>
-            <small class=""listDesc"" style=""margin-top:10px;""><strong>STR_LASTUPDATE</strong> <span id=""LastUpdatedTime""></span><dev id=""LastUpdatedDate"">-</div></small>
+            <small class=""listDesc"" style=""margin-top:10px;""><strong>STR_LASTUPDATE</strong> <span id=""LastUpdatedTime""></span><dev id=""LastUpdatedDate"">-</dev></small>
         </div>
     </div>
 </div>
@@ -3480,7 +3480,7 @@ $(function(){
     <div data-role=""content"" class=""contentBody"">
         <div class=""fitScreenWrapper"">
           <img id=""snapshot"" src="""" class=""fitScreen"">
-          <small class=""listDesc""><strong>STR_LASTUPDATE</strong> <span id=""LastUpdatedTime""></span><dev id=""LastUpdatedDate"">-</div></small>
+          <small class=""listDesc""><strong>STR_LASTUPDATE</strong> <span id=""LastUpdatedTime""></span><dev id=""LastUpdatedDate"">-</dev></small>
           </div>
         </div>
     </div>

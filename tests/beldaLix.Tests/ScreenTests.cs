@@ -47,6 +47,19 @@ namespace beldaLix.Tests
             });
         }
 
+        [Theory]
+        [InlineData("JourneyTimeIndicators")]
+        [InlineData("SpeedMapPanel")]
+        [InlineData("TrafficSnapshotImageBookmark")]
+        [InlineData("TrafficSnapshotImageNearby")]
+        [InlineData("TrafficSnapshotImage")]
+        public void TrafficFooterDateClosesAsItOpens(string screen)
+        {
+            // A <dev> closed by </div> ends the screen's div there and lets its footer out.
+            string html = (string)Phone.Request("/ui?name=" + screen + "&key1=K02")["html"];
+            Assert.Contains("<dev id=\"LastUpdatedDate\">-</dev>", html);
+        }
+
         [Fact]
         public void RunningCountdownShowsAgainWhenParkingScreenOpens()
         {
