@@ -44,6 +44,9 @@ namespace beldaLix.Tests
             try
             {
                 Assert.Equal("ok", (string)Phone.Request("/be?function=Settings&lang=en-us&RealTimeFuelPrice=on")["status"]);
+                // The page is rebuilt from Home by the shell's Reload, so no screen stays in the old language.
+                Assert.Equal("Reload();", Phone.Activity.webView.Scripts.Last());
+                Assert.Contains("function Reload() {", new StreamReader(Phone.Activity.Assets.Open("index.html")).ReadToEnd());
                 string settings = (string)Phone.Request("/ui?name=Settings")["html"];
                 Assert.Contains("<h1>Settings</h1>", settings);
                 Assert.Contains("<option value=\"en-us\" selected=\"selected\">English</option>", settings.Replace("  ", " "));

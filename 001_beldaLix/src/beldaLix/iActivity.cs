@@ -65,7 +65,6 @@ namespace beldaLix
         public int marker_setlocation = 0;
 
         Dictionary<string, string> variables = new Dictionary<string, string>();
-        string currentUI = "", currentKey1 = "";
 
         protected override void OnCreate(Bundle savedInstanceState)
         {
@@ -133,10 +132,10 @@ namespace beldaLix
             variables[name] = value;
         }
 
-        /// <summary>Shows the current screen again.</summary>
+        /// <summary>Rebuilds the page as the start does: the page's screens are dropped and Home is shown anew.</summary>
         public void Reload()
         {
-            Command("UIReplace('" + currentUI + "', '" + currentKey1 + "');");
+            Command("Reload();");
         }
         #endregion
 
@@ -156,8 +155,6 @@ namespace beldaLix
                 string html = GetUI(name, q, ref script, ref bHandled);
                 if (!bHandled)
                     return "{\"status\":\"failed\"}";
-                currentUI = name;
-                currentKey1 = GetStringValue("key1", q);
                 return "{\"status\":\"ok\",\"name\":\"" + GetJsonJS(name) + "\",\"html\":\"" + GetJsonJS(html) + "\",\"js\":\"" + GetJsonJS(script) + "\"}";
             }
             if (url != "/be")
