@@ -5,6 +5,7 @@ using System.IO;
 using System.Runtime.Serialization.Json;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using GoogleReverseGeocoder;
 using Xunit;
 
@@ -26,10 +27,10 @@ namespace beldaLix.Tests
         }
 
         [Fact]
-        public void GetLanguagesListsLanguagesWithDefaultLanguageKeys()
+        public void LanguageFileListsLanguagesWithDefaultLanguageKeysAndLoads()
         {
             string file = Path.GetTempFileName();
-            File.WriteAllText(file, "<language><fr-fr name=\"French\" display=\"Français\"><STR_A>a</STR_A></fr-fr><en-us name=\"English\" display=\"English\"><STR_A>a</STR_A><STR_B>b</STR_B><x>not a text</x></en-us></language>");
+            File.WriteAllText(file, "<?xml version=\"1.0\" encoding=\"utf-8\"?><language><fr-fr name=\"French\" display=\"Français\"><STR_A>a</STR_A></fr-fr><en-us name=\"English\" display=\"English\"><STR_A>a</STR_A><STR_B>b</STR_B><x>not a text</x></en-us></language>");
             try
             {
                 List<string> ids = new List<string>(), names = new List<string>(), displays = new List<string>(), keys = new List<string>();
@@ -38,6 +39,10 @@ namespace beldaLix.Tests
                 Assert.Equal(new[] { "French", "English" }, names);
                 Assert.Equal(new[] { "Français", "English" }, displays);
                 Assert.Equal(new[] { "STR_A", "STR_B" }, keys);
+
+                var loaded = new List<Dictionary<string, string>>();
+                Assert.True(Language.LoadLanguage(file, ref loaded));
+                Assert.Equal("b", Language.GetLanguage("en-us", ref loaded)["STR_B"]);
             }
             finally { File.Delete(file); }
         }
@@ -61,7 +66,7 @@ namespace beldaLix.Tests
         }
 
         [Fact]
-        public void UploadGetsServerReplyAndBadUrlFails()
+        public void UploadGetsServerReplyBadUrlFailsAndPollingIsSafe()
         {
             Assert.NotNull(Phone.Activity);
             var uploads = new UploadManager();
@@ -79,6 +84,12 @@ namespace beldaLix.Tests
                 App.ApiHost = "no such host:port";
                 Assert.False(uploads.UploadData(new byte[] { 1 }, "/Upload", "photo", "progress"));
                 Assert.Single(uploads.Uploaders);
+
+                // Polling while another thread starts uploads.
+                App.ApiHost = "localhost:1";
+                var starting = Task.Run(() => { for (int i = 0; i < 1000; i++) uploads.UploadData(new byte[] { 1 }, "/Upload", "photo", "progress"); });
+                while (!starting.IsCompleted) uploads.IsUploading();
+                starting.Wait();
             }
             finally { App.ApiHost = host; }
         }

@@ -48,7 +48,7 @@ namespace beldaLix
                 else
                     doc.LoadXml(xml);
 
-                XmlNode node = doc.FirstChild;
+                XmlNode node = doc.DocumentElement;
                 if (node.Name == "language")
                 {
                     node = node.FirstChild;
@@ -130,19 +130,19 @@ namespace beldaLix
                 doc.XmlResolver = null;
                 doc.Load(path);
 
-                XmlNode node = doc.FirstChild;
+                XmlNode node = doc.DocumentElement;
                 if (node.Name == "language")
                 {
                     node = node.FirstChild;
                     do
                     {
-                        // Only one of the two attributes is needed to pass this check, but both
-                        // are read below; a missing one throws and ends the scan with false.
+                        // Only one of the two attributes is needed to pass this check; a missing
+                        // one is listed as null.
                         if (node.Attributes["name"] != null || node.Attributes["display"] != null)
                         {
                             ids.Add(node.Name);
-                            names.Add(node.Attributes["name"].Value);
-                            displays.Add(node.Attributes["display"].Value);
+                            names.Add(node.Attributes["name"]?.Value);
+                            displays.Add(node.Attributes["display"]?.Value);
                             if (node.Name == DefaultLanguage)
                             {
                                 if (node.FirstChild != null)
@@ -315,7 +315,7 @@ namespace beldaLix
             {
                 foreach (Dictionary<string, string> dict in Languages)
                 {
-                    if (dict.ContainsKey("language") && lang == dict["language"])
+                    if (dict.ContainsKey("language") && lang == dict["language"] && dict.ContainsKey("display"))
                         return dict["display"];
                 }
             }

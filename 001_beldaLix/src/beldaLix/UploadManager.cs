@@ -63,12 +63,15 @@ namespace beldaLix
 
         public bool IsUploading()
         {
-            // Reads the list without the lock that Upload methods take.
-            foreach(Uploader u in Uploaders)
+            // Reads the list under the lock that Upload methods take.
+            lock (Uploaders)
             {
-                // An errored upload keeps this true until the list is changed.
-                if (u.Error || !u.Completed || (u.progross.CurrentPercentage != u.progross.ProgressPercentage))
-                    return true;
+                foreach(Uploader u in Uploaders)
+                {
+                    // An errored upload keeps this true until the list is changed.
+                    if (u.Error || !u.Completed || (u.progross.CurrentPercentage != u.progross.ProgressPercentage))
+                        return true;
+                }
             }
 
             return false;
