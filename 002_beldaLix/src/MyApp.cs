@@ -135,13 +135,13 @@ namespace beldaLix
 			handler.Post(() => {
 			
 			// Adding 0.5 before the int cast rounds to the nearest minute for non-negative spans,
-			// e.g. 4 min 40 s gives 5; anything under 30 s gives 0, which shows the expired text
-			// instead.
+			// e.g. 4 min 40 s gives 5; anything under 30 s, or past the expiry, gives 0 or less,
+			// which shows the expired text instead.
 			int carParkAlertTime = (int)((((DriversAppSettings)App.Settings).ParkingAssistant.ExpireDate - System.DateTime.Now).TotalMinutes + 0.5);
 			
 			string title = App.lang.GetString("STR_PARKING_ALERT");
 			string text  = string.Format(App.lang.GetString("STR_PARKING_EXPIRING_TIME"), carParkAlertTime);	
-			if(carParkAlertTime == 0) { text = App.lang.GetString("STR_PARKING_EXPIRED"); }
+			if(carParkAlertTime <= 0) { text = App.lang.GetString("STR_PARKING_EXPIRED"); }
 			
 			var resultIntent = new Intent(this, typeof(MyAppActivity));
 			resultIntent.AddFlags(ActivityFlags.NewTask | ActivityFlags.SingleTop);

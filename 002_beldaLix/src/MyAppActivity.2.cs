@@ -149,22 +149,22 @@ namespace beldaLix
 						sbJs.Append("{\"status\":\"ok\",\"js\":\"");
 						if (loadVehicle != null)
 						{
-							sbJs.Append("Vehicle.State = '" + loadVehicle.State + "';");
-							sbJs.Append("Vehicle.LicensePlate = '" + loadVehicle.LicensePlate + "';");
-							sbJs.Append("Vehicle.Make = '" + loadVehicle.Make + "';");
-							sbJs.Append("Vehicle.Model = '" + loadVehicle.Model + "';");
-							sbJs.Append("Vehicle.Year = '" + loadVehicle.Year + "';");
-							sbJs.Append("Vehicle.Color = '" + loadVehicle.Color + "';");
-							sbJs.Append("Vehicle.Odometer = '" + loadVehicle.Odometer + "';");
-							sbJs.Append("Vehicle.VIN = '" + loadVehicle.VIN + "';");
-							sbJs.Append("Vehicle.PurchasePrice = '" + loadVehicle.PurchasePrice + "';");
-							sbJs.Append("Vehicle.PurchaseDate = '" + loadVehicle.PurchaseDate + "';");
-							sbJs.Append("Vehicle.InsuranceCompany = '" + loadVehicle.InsuranceCompany + "';");
-							sbJs.Append("Vehicle.InsurancePolicyNumber = '" + loadVehicle.InsurancePolicyNumber + "';");
-							sbJs.Append("Vehicle.InsuranceExpirationDate = '" + loadVehicle.InsuranceExpirationDate + "';");
-							sbJs.Append("Vehicle.InsuranceAgentName = '" + loadVehicle.InsuranceAgentName + "';");
-							sbJs.Append("Vehicle.InsuranceAgentPhoneNo = '" + loadVehicle.InsuranceAgentPhoneNo + "';");
-							sbJs.Append("Vehicle.InsuranceClaimPhoneNo = '" + loadVehicle.InsuranceClaimPhoneNo + "';");
+							sbJs.Append("Vehicle.State = '" + GetJsonJSString(loadVehicle.State) + "';");
+							sbJs.Append("Vehicle.LicensePlate = '" + GetJsonJSString(loadVehicle.LicensePlate) + "';");
+							sbJs.Append("Vehicle.Make = '" + GetJsonJSString(loadVehicle.Make) + "';");
+							sbJs.Append("Vehicle.Model = '" + GetJsonJSString(loadVehicle.Model) + "';");
+							sbJs.Append("Vehicle.Year = '" + GetJsonJSString(loadVehicle.Year) + "';");
+							sbJs.Append("Vehicle.Color = '" + GetJsonJSString(loadVehicle.Color) + "';");
+							sbJs.Append("Vehicle.Odometer = '" + GetJsonJSString(loadVehicle.Odometer) + "';");
+							sbJs.Append("Vehicle.VIN = '" + GetJsonJSString(loadVehicle.VIN) + "';");
+							sbJs.Append("Vehicle.PurchasePrice = '" + GetJsonJSString(loadVehicle.PurchasePrice) + "';");
+							sbJs.Append("Vehicle.PurchaseDate = '" + GetJsonJSString(loadVehicle.PurchaseDate) + "';");
+							sbJs.Append("Vehicle.InsuranceCompany = '" + GetJsonJSString(loadVehicle.InsuranceCompany) + "';");
+							sbJs.Append("Vehicle.InsurancePolicyNumber = '" + GetJsonJSString(loadVehicle.InsurancePolicyNumber) + "';");
+							sbJs.Append("Vehicle.InsuranceExpirationDate = '" + GetJsonJSString(loadVehicle.InsuranceExpirationDate) + "';");
+							sbJs.Append("Vehicle.InsuranceAgentName = '" + GetJsonJSString(loadVehicle.InsuranceAgentName) + "';");
+							sbJs.Append("Vehicle.InsuranceAgentPhoneNo = '" + GetJsonJSString(loadVehicle.InsuranceAgentPhoneNo) + "';");
+							sbJs.Append("Vehicle.InsuranceClaimPhoneNo = '" + GetJsonJSString(loadVehicle.InsuranceClaimPhoneNo) + "';");
 						}
 						else
 						{
@@ -277,22 +277,22 @@ namespace beldaLix
 						sbJs.Append("{\"status\":\"ok\",\"js\":\"");
 						if (saveVehicle != null)
 						{
-							sbJs.Append("Vehicle.State = '" + saveVehicle.State + "';");
-							sbJs.Append("Vehicle.LicensePlate = '" + saveVehicle.LicensePlate + "';");
-							sbJs.Append("Vehicle.Make = '" + saveVehicle.Make + "';");
-							sbJs.Append("Vehicle.Model = '" + saveVehicle.Model + "';");
-							sbJs.Append("Vehicle.Year = '" + saveVehicle.Year + "';");
-							sbJs.Append("Vehicle.Color = '" + saveVehicle.Color + "';");
-							sbJs.Append("Vehicle.Odometer = '" + saveVehicle.Odometer + "';");
-							sbJs.Append("Vehicle.VIN = '" + saveVehicle.VIN + "';");
-							sbJs.Append("Vehicle.PurchasePrice = '" + saveVehicle.PurchasePrice + "';");
-							sbJs.Append("Vehicle.PurchaseDate = '" + saveVehicle.PurchaseDate + "';");
-							sbJs.Append("Vehicle.InsuranceCompany = '" + saveVehicle.InsuranceCompany + "';");
-							sbJs.Append("Vehicle.InsurancePolicyNumber = '" + saveVehicle.InsurancePolicyNumber + "';");
-							sbJs.Append("Vehicle.InsuranceExpirationDate = '" + saveVehicle.InsuranceExpirationDate + "';");
-							sbJs.Append("Vehicle.InsuranceAgentName = '" + saveVehicle.InsuranceAgentName + "';");
-							sbJs.Append("Vehicle.InsuranceAgentPhoneNo = '" + saveVehicle.InsuranceAgentPhoneNo + "';");
-							sbJs.Append("Vehicle.InsuranceClaimPhoneNo = '" + saveVehicle.InsuranceClaimPhoneNo + "';");
+							sbJs.Append("Vehicle.State = '" + GetJsonJSString(saveVehicle.State) + "';");
+							sbJs.Append("Vehicle.LicensePlate = '" + GetJsonJSString(saveVehicle.LicensePlate) + "';");
+							sbJs.Append("Vehicle.Make = '" + GetJsonJSString(saveVehicle.Make) + "';");
+							sbJs.Append("Vehicle.Model = '" + GetJsonJSString(saveVehicle.Model) + "';");
+							sbJs.Append("Vehicle.Year = '" + GetJsonJSString(saveVehicle.Year) + "';");
+							sbJs.Append("Vehicle.Color = '" + GetJsonJSString(saveVehicle.Color) + "';");
+							sbJs.Append("Vehicle.Odometer = '" + GetJsonJSString(saveVehicle.Odometer) + "';");
+							sbJs.Append("Vehicle.VIN = '" + GetJsonJSString(saveVehicle.VIN) + "';");
+							sbJs.Append("Vehicle.PurchasePrice = '" + GetJsonJSString(saveVehicle.PurchasePrice) + "';");
+							sbJs.Append("Vehicle.PurchaseDate = '" + GetJsonJSString(saveVehicle.PurchaseDate) + "';");
+							sbJs.Append("Vehicle.InsuranceCompany = '" + GetJsonJSString(saveVehicle.InsuranceCompany) + "';");
+							sbJs.Append("Vehicle.InsurancePolicyNumber = '" + GetJsonJSString(saveVehicle.InsurancePolicyNumber) + "';");
+							sbJs.Append("Vehicle.InsuranceExpirationDate = '" + GetJsonJSString(saveVehicle.InsuranceExpirationDate) + "';");
+							sbJs.Append("Vehicle.InsuranceAgentName = '" + GetJsonJSString(saveVehicle.InsuranceAgentName) + "';");
+							sbJs.Append("Vehicle.InsuranceAgentPhoneNo = '" + GetJsonJSString(saveVehicle.InsuranceAgentPhoneNo) + "';");
+							sbJs.Append("Vehicle.InsuranceClaimPhoneNo = '" + GetJsonJSString(saveVehicle.InsuranceClaimPhoneNo) + "';");
 
 							sbJs.Append("LicensePlates = new Array(");
 							int i = 0;
@@ -312,7 +312,7 @@ namespace beldaLix
 							{
 								if (i > 0) sbJs.Append(",");
 								sbJs.Append("'");
-								sbJs.Append(v.State);
+								sbJs.Append(GetJsonJSString(v.State));
 								sbJs.Append("'");
 								i++;
 							}
@@ -559,7 +559,7 @@ namespace beldaLix
 						if ((App.Settings as DriversAppSettings).GasGrade != gradeSelected)
 						{
 							(App.Settings as DriversAppSettings).GasGrade = gradeSelected;		// Remember the selected fuel grade
-							App.Status.Save();
+							App.Settings.Save();
 						}
 
 						StringBuilder sbJs = new StringBuilder();
@@ -1092,15 +1092,15 @@ namespace beldaLix
 						{
 							sbJs.Append("{\"status\":\"ok\",\"html\":\"");
 							
-							int totalAmount = 0;
+							decimal totalAmount = 0;
 							
 							StringBuilder sbHtml = new StringBuilder();
 							
 							int i = 0;
 							foreach (PointSystem pointSystem in PointSystems.items) 
 							{
-								int fine = 0;
-								if (int.TryParse(pointSystem.Fine, out fine)) totalAmount += fine;
+								decimal fine = 0;
+								if (decimal.TryParse(pointSystem.Fine, out fine)) totalAmount += fine;
 
 								sbHtml.Append(@"<li id=""" + i + @"""");
 								sbHtml.Append(@"><span class=""dateBlock"">");
@@ -1819,6 +1819,15 @@ namespace beldaLix
 
 			if (bReload) return "{\"status\":\"ok\"}";
 			else return "";
+		}
+
+		/// <summary>
+		/// Escapes text to sit inside a quoted script string ('...') that is itself inside a JSON
+		/// string.
+		/// </summary>
+		string GetJsonJSString(string text)
+		{
+			return GetJsonJS(text.Replace("\\", "\\\\").Replace("'", "\\'"));
 		}
 
 		#endregion

@@ -88,7 +88,7 @@ namespace beldaLix
                             // With an id, an index past the end of the list does not fail. The
                             // record is appended instead, so a stale index from the page still
                             // saves the data. A negative id other than -1 is not checked here.
-                            if (id != -1)
+                            if (id != -1 && i.Points != "")
                             {
                                 TrafficOffence j = null;
                                 if (id < MyAppActivity.TrafficOffences.items.Count())
@@ -118,9 +118,9 @@ namespace beldaLix
                             }
                             else
                             {
-                                // A new record with empty Points is dropped without an error. The
-                                // listing later calls int.Parse on Points, so an empty value would
-                                // make that parse throw.
+                                // A record with empty Points, new or edited, is dropped without an
+                                // error. The listing later calls int.Parse on Points, so an empty
+                                // value would make that parse throw.
                                 if (i.Points != "")
                                 {
                                     MyAppActivity.TrafficOffences.items.Add(i);
@@ -593,9 +593,8 @@ namespace beldaLix
                         try
                         {
                             // Coordinates are sent with six decimals, for example 22.3193 becomes
-                            // "22.319300". The formatting uses the current culture's decimal
-                            // separator.
-                            HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create(App.GetApiUrl("/SnapshotImageNearby?ll=" + lat.ToString("0.000000") + "," + lon.ToString("0.000000")));
+                            // "22.319300", whatever the current culture's decimal separator.
+                            HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create(App.GetApiUrl("/SnapshotImageNearby?ll=" + LatLng(lat, lon)));
                             request.Timeout = 12000;
                             request.AutomaticDecompression = DecompressionMethods.GZip | DecompressionMethods.Deflate;
                             using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())

@@ -953,11 +953,11 @@ $(function(){
     <div data-role=""content"" class=""contentBody"">
         <div>
             <form id=""VehicleEditForm"">
-                <input id=""LicensePlateOrg"" name=""LicensePlateOrg"" value=""" + curVehicle.LicensePlate + @""" type=""hidden"" />
+                <input id=""LicensePlateOrg"" name=""LicensePlateOrg"" value=""" + WebUtility.HtmlEncode(curVehicle.LicensePlate) + @""" type=""hidden"" />
                 <ul data-role=""listview"" data-inset=""true"">
                     <li class=""inputWithBreak"">
                         <h3 class=""extendFull"">STR_LICENSEPLATE</h3>
-                        <input id=""LicensePlate"" name=""LicensePlate"" value=""" + curVehicle.LicensePlate + @""" type=""text"" placeholder=""--""/>
+                        <input id=""LicensePlate"" name=""LicensePlate"" value=""" + WebUtility.HtmlEncode(curVehicle.LicensePlate) + @""" type=""text"" placeholder=""--""/>
                     </li>
                     <li class=""androidSelect hasPressState"">
                         <h3>STR_CARMAKE</h3>
@@ -1062,7 +1062,7 @@ $(function(){
                     </li>
                     <li class=""inputWithBreak"">
                         <h3 class=""extendFull"">STR_CARMODEL</h3>
-                        <input id=""Model"" name=""Model"" value=""" + curVehicle.Model + @""" type=""text"" placeholder=""--"" />
+                        <input id=""Model"" name=""Model"" value=""" + WebUtility.HtmlEncode(curVehicle.Model) + @""" type=""text"" placeholder=""--"" />
                     </li>
                     <li class=""androidSelect hasPressState"">
                         <h3>STR_CARYEAR</h3>
@@ -1077,13 +1077,13 @@ $(function(){
                     <li>
                         <h3>STR_COLOR</h3>
                         <p class=""ui-li-aside"">
-                            <input id=""Color"" name=""Color"" value=""" + curVehicle.Color + @""" type=""text"" class=""right"" placeholder=""--"" />
+                            <input id=""Color"" name=""Color"" value=""" + WebUtility.HtmlEncode(curVehicle.Color) + @""" type=""text"" class=""right"" placeholder=""--"" />
                         </p>
                     </li>
                     <li>
                         <h3>STR_ODOMETER <small>STR_KM_MILE</small></h3>
                         <p class=""ui-li-aside"">
-                            <input id=""Odometer"" name=""Odometer"" value=""" + curVehicle.Odometer + @"""  class=""right"" placeholder=""--""/>
+                            <input id=""Odometer"" name=""Odometer"" value=""" + WebUtility.HtmlEncode(curVehicle.Odometer) + @"""  class=""right"" placeholder=""--""/>
                     </p>   
                     </li>
                 </ul>
@@ -1091,13 +1091,13 @@ $(function(){
                     <li>
                         <h3>STR_VIN</h3>
                         <p class=""ui-li-aside"">
-                            <input id=""VIN"" name=""VIN"" value=""" + curVehicle.VIN + @""" type=""text""  class=""right"" placeholder=""--""/>
+                            <input id=""VIN"" name=""VIN"" value=""" + WebUtility.HtmlEncode(curVehicle.VIN) + @""" type=""text""  class=""right"" placeholder=""--""/>
                         </p>   
                     </li>
                     <li>
                         <h3>STR_PURCHASE_PRICE</h3>
                         <p class=""ui-li-aside"">
-                            <input id=""PurchasePrice"" name=""PurchasePrice"" value=""" + curVehicle.PurchasePrice + @""" type=""text""  class=""right"" placeholder=""--""/>
+                            <input id=""PurchasePrice"" name=""PurchasePrice"" value=""" + WebUtility.HtmlEncode(curVehicle.PurchasePrice) + @""" type=""text""  class=""right"" placeholder=""--""/>
                         </p>   
                     </li>
                     <li class=""androidSelect"">
@@ -1111,11 +1111,11 @@ $(function(){
                 <ul data-role=""listview"" data-inset=""true"">
                     <li class=""inputWithBreak"">
                         <h3 class=""extendFull"">STR_INSURANCECOMPANY</h3>
-                        <input id=""InsuranceCompany"" name=""InsuranceCompany"" value=""" + curVehicle.InsuranceCompany + @""" type=""text"" placeholder=""--"" />
+                        <input id=""InsuranceCompany"" name=""InsuranceCompany"" value=""" + WebUtility.HtmlEncode(curVehicle.InsuranceCompany) + @""" type=""text"" placeholder=""--"" />
                     </li>
                     <li class=""inputWithBreak"">
                         <h3 class=""extendFull"">STR_INSURANCEPOLICYNO</h3>
-                        <input id=""InsurancePolicyNumber"" name=""InsurancePolicyNumber"" value=""" + curVehicle.InsurancePolicyNumber + @""" type=""text"" placeholder=""--""  />
+                        <input id=""InsurancePolicyNumber"" name=""InsurancePolicyNumber"" value=""" + WebUtility.HtmlEncode(curVehicle.InsurancePolicyNumber) + @""" type=""text"" placeholder=""--""  />
                     </li>
                     <li class=""androidSelect"">
                         <div class=""ui-btn ui-btn-icon-right ui-icon-carat-r"" id=""btnInsuranceExpirationDate"">
@@ -1126,15 +1126,15 @@ $(function(){
                     </li>
                     <li class=""inputWithBreak"">
                         <h3 class=""extendFull"">STR_INSURANCEAGENTNAME</h3>
-                        <input id=""InsuranceAgentName"" name=""InsuranceAgentName"" value=""" + curVehicle.InsuranceAgentName + @""" type=""text"" placeholder=""--"" />
+                        <input id=""InsuranceAgentName"" name=""InsuranceAgentName"" value=""" + WebUtility.HtmlEncode(curVehicle.InsuranceAgentName) + @""" type=""text"" placeholder=""--"" />
                     </li>
                     <li class=""inputWithBreak"">
                         <h3>STR_INSURANCEAGENTPHONENO</h3>
-                        <input id=""InsuranceAgentPhoneNo"" name=""InsuranceAgentPhoneNo"" value=""" + curVehicle.InsuranceAgentPhoneNo + @""" type=""text"" placeholder=""--"" />
+                        <input id=""InsuranceAgentPhoneNo"" name=""InsuranceAgentPhoneNo"" value=""" + WebUtility.HtmlEncode(curVehicle.InsuranceAgentPhoneNo) + @""" type=""text"" placeholder=""--"" />
                     </li>
                     <li class=""inputWithBreak"">
                         <h3 class=""extendFull"">STR_INSURANCECLAIMPHONENO</h3>
-                        <input id=""InsuranceClaimPhoneNo"" name=""InsuranceClaimPhoneNo"" value=""" + curVehicle.InsuranceClaimPhoneNo + @""" type=""text"" placeholder=""--"" />
+                        <input id=""InsuranceClaimPhoneNo"" name=""InsuranceClaimPhoneNo"" value=""" + WebUtility.HtmlEncode(curVehicle.InsuranceClaimPhoneNo) + @""" type=""text"" placeholder=""--"" />
                     </li>
                 </ul>");
 				if (!String.IsNullOrEmpty (curVehicle.LicensePlate)) {
@@ -3503,8 +3503,8 @@ function RefreshSpecialTrafficNews() {
     " + j("/be", "function:'SpecialTrafficNewsListing'", "if (j.html != undefined){$('#SpecialTrafficNewsListing').html(j.html);$('#SpecialTrafficNewsListing').listview('refresh');}$('#LastUpdatedDateTime').text(dateFormat(new Date(), 'h:MM:ss TT, mmmm d yyyy'));") + @"
 
     setTimeout(function(){
-        if (typeof RefreshSnapshotImageNearby == 'function')
-            RefreshSnapshotImageNearby();
+        if (typeof RefreshSpecialTrafficNews == 'function')
+            RefreshSpecialTrafficNews();
     }, (600000 * 15));
 }
 

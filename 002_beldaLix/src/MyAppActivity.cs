@@ -318,9 +318,9 @@ namespace beldaLix
             // Id and url are instance fields read by LoadMarkers on the new thread; a later call
             // overwrites them, which is why LoadMarkers compares thread against itself.
             this.Id = id;
-            // latitude.ToString() uses the current culture, so the decimal separator can be a
-            // comma on some devices.
-            url = App.GetApiUrl("/PlacesByRadius?ll=" + latitude.ToString() + "," + longitude.ToString() + "&type=" + Type + "&subtype=" + Subtype + "&r=" + RadiusInKM);
+            // Numbers are written in the invariant culture, so the decimal separator is a point on
+            // every device.
+            url = App.GetApiUrl("/PlacesByRadius?ll=" + LatLng(latitude, longitude) + "&type=" + Type + "&subtype=" + Subtype + "&r=" + RadiusInKM.ToString(CultureInfo.InvariantCulture));
 
             ThreadStart ts = new ThreadStart(LoadMarkers);
             thread = new Thread(ts);
@@ -446,10 +446,10 @@ namespace beldaLix
                         .SetTitle(m.Title)
                         .SetSnippet(m.Subtitle);
 
-                    // Icon lookup tries "marker_<type>_<subtype>" first, then "marker_<type>";
-                    // with neither drawable present the map's default pin is used. GetIdentifier
-                    // returns 0 when the name is not found.
-                    int ID = Resources.GetIdentifier("marker_" + m.Type + "_" + m.Subtype, "drawable", App.PackageName);
+                    // Icon lookup tries "marker_<type>_<subtype>" first, then "marker_<type>",
+                    // in lower case as drawable names are; with neither drawable present the map's
+                    // default pin is used. GetIdentifier returns 0 when the name is not found.
+                    int ID = Resources.GetIdentifier(("marker_" + m.Type + "_" + m.Subtype).ToLower(), "drawable", App.PackageName);
                     if (ID != 0)
                     {
                         BitmapDescriptor icon = BitmapDescriptorFactory.FromResource(ID);
@@ -458,7 +458,7 @@ namespace beldaLix
                     }
                     else
                     {
-                        ID = Resources.GetIdentifier("marker_" + m.Type, "drawable", App.PackageName);
+                        ID = Resources.GetIdentifier(("marker_" + m.Type).ToLower(), "drawable", App.PackageName);
                         if (ID != 0)
                         {
                             BitmapDescriptor icon = BitmapDescriptorFactory.FromResource(ID);

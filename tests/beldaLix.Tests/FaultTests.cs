@@ -23,6 +23,11 @@ namespace beldaLix.Tests
                 Assert.Contains("<h3>Nathan Road</h3>", (string)listing["html"]);
                 Assert.Contains("<li id=\\\"1\\\" class=\\\"inactive\\\">".Replace("\\", ""), (string)listing["html"]);
                 Assert.Contains("$('#PointSystemItems').text('2');$('#PointSystemAmount').text('3');", (string)listing["js"]);
+
+                // An edit, or a save past the list's end, with empty Points is dropped and the listing stays whole.
+                Phone.Request("/be?function=PointSystemEdit&action=save&id=0&TrafficOffenceDate=" + Phone.Iso(DateTime.Now.AddMonths(-3)) + "&Road=Nathan+Road&Points=");
+                Phone.Request("/be?function=PointSystemEdit&action=save&id=9&TrafficOffenceDate=" + Phone.Iso(DateTime.Now) + "&Road=Argyle+Street&Points=");
+                Assert.Contains("$('#PointSystemItems').text('2');$('#PointSystemAmount').text('3');", (string)Phone.Request("/be?function=PointSystemListing")["js"]);
             }
             finally
             {

@@ -47,12 +47,13 @@ namespace beldaLix.Tests
         {
             try
             {
-                var saved = Phone.Request("/be?function=VehicleEdit&action=save&LicensePlate=ab+12-3&Make=Honda&Model=Jazz%20RS");
+                var saved = Phone.Request("/be?function=VehicleEdit&action=save&LicensePlate=ab+12-3&Make=Honda&Model=Jazz%20RS&InsuranceAgentName=Mr+O%27Brien+%22Ben%22");
                 Assert.Equal("ok", (string)saved["status"]);
 
                 string js = (string)Phone.Request("/be?function=LoadVehicle&LicensePlate=AB123")["js"];
                 Assert.Contains("Vehicle.Make = 'Honda';", js);
                 Assert.Contains("Vehicle.Model = 'Jazz RS';", js);
+                Assert.Contains("Vehicle.InsuranceAgentName = 'Mr O\\'Brien \"Ben\"';", js);
 
                 var stored = (Items<Vehicle>)Table.Load("Vehicles.xml", typeof(Items<Vehicle>));
                 Assert.Contains(stored.items, v => v.LicensePlate == "AB123" && v.Model == "Jazz RS");

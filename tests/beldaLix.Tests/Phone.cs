@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO.IsolatedStorage;
 using System.Json;
 using Android.App;
@@ -47,6 +48,15 @@ namespace beldaLix.Tests
         public static void Location(double lat, double lng)
         {
             ((Android.Locations.LocationManager)Activity.GetSystemService(Android.Content.Context.LocationService)).SetLocation(lat, lng);
+        }
+
+        /// <summary>Takes a step on a device whose culture writes decimals with a comma.</summary>
+        public static void CommaDecimals(Action step)
+        {
+            CultureInfo current = CultureInfo.CurrentCulture, threads = CultureInfo.DefaultThreadCurrentCulture;
+            CultureInfo.CurrentCulture = CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("de-DE");
+            try { step(); }
+            finally { CultureInfo.CurrentCulture = current; CultureInfo.DefaultThreadCurrentCulture = threads; }
         }
 
         /// <summary>Removes the files the app wrote to isolated storage.</summary>

@@ -72,6 +72,13 @@ namespace beldaLix.Tests
                 WaitFor(() => map.Markers.Count == 1);
                 Assert.Equal("Central Car Park", map.Markers[0].Title);
 
+                Phone.CommaDecimals(() =>
+                {
+                    Looper.Run(() => map.MoveCamera(CameraUpdateFactory.NewLatLngZoom(new LatLng(22.3000, 114.1694), 14)));
+                    WaitFor(() => map.Markers.Count == 3);
+                });
+                Assert.Equal(3, map.Markers.Count);
+
                 int scripts = activity.webView.Scripts.Count;
                 Looper.Run(() => map.TapInfoWindow(map.Markers[0]));
                 Assert.Equal("UI('/Api/UI/Place/Details?ll=22.281900,114.158000&myll=22.319300,114.169400&icon=carpark');", activity.webView.Scripts.Last());
@@ -166,6 +173,7 @@ namespace beldaLix.Tests
             string near = Html("function=SnapshotImageNearby");
             Assert.Contains("K109F", near);
             Assert.DoesNotContain("H429F", near);
+            Phone.CommaDecimals(() => Assert.Contains("K109F", Html("function=SnapshotImageNearby")));
         }
 
         [Fact]
