@@ -33,7 +33,7 @@ static class Example
         {
             Thread.Sleep(100);
             // The caller marks the progress it has shown.
-            foreach (var u in uploads.Uploaders) u.progross.CurrentPercentage = u.progross.ProgressPercentage;
+            foreach (var u in uploads.Uploaders) u.progress.CurrentPercentage = u.progress.ProgressPercentage;
         }
         Console.WriteLine("uploading: " + uploads.IsUploading());
         foreach (var u in uploads.Uploaders)

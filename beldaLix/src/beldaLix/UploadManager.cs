@@ -69,7 +69,7 @@ namespace beldaLix
                 foreach(Uploader u in Uploaders)
                 {
                     // An errored upload keeps this true until the list is changed.
-                    if (u.Error || !u.Completed || (u.progross.CurrentPercentage != u.progross.ProgressPercentage))
+                    if (u.Error || !u.Completed || (u.progress.CurrentPercentage != u.progress.ProgressPercentage))
                         return true;
                 }
             }

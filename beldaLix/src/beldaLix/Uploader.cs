@@ -23,7 +23,7 @@ namespace beldaLix
         /// <summary>
         /// CurrentPercentage is never written here; callers compare it with ProgressPercentage.
         /// </summary>
-        public class TransferProgross
+        public class TransferProgress
         {
             public long BytesSent = 0;
             public long TotalBytesToSend = 0;
@@ -36,7 +36,7 @@ namespace beldaLix
         public UploadedFile file;
         public bool Completed;
         public bool Error;
-        public TransferProgross progross;
+        public TransferProgress progress;
         public string ProgressID = "";
         public string PhotoID = "";
         /// <summary>
@@ -50,7 +50,7 @@ namespace beldaLix
         {
             wc = new UploaderWebClient();
             file = new UploadedFile();
-            progross = new TransferProgross();
+            progress = new TransferProgress();
             wc.UploadProgressChanged += UploadProgressChangedCallback;
             wc.UploadFileCompleted += new UploadFileCompletedEventHandler(UploadFileCompletedCallback);
             wc.UploadDataCompleted += new UploadDataCompletedEventHandler(UploadDataCompletedCallback);
@@ -95,9 +95,9 @@ namespace beldaLix
 
         void UploadProgressChangedCallback(object sender, UploadProgressChangedEventArgs e)
         {
-            progross.BytesSent = e.BytesSent;
-            progross.TotalBytesToSend = e.TotalBytesToSend;
-            progross.ProgressPercentage = e.ProgressPercentage;
+            progress.BytesSent = e.BytesSent;
+            progress.TotalBytesToSend = e.TotalBytesToSend;
+            progress.ProgressPercentage = e.ProgressPercentage;
             dtTimeout = DateTime.Now;
         }
 
