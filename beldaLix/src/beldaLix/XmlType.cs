@@ -197,24 +197,24 @@ namespace beldaLix
 			try
 			{
 				LastException = "";
-				HttpWebRequest Api = (HttpWebRequest)WebRequest.Create (App.GetApiUrl (uri));
-				Api.AutomaticDecompression = DecompressionMethods.GZip | DecompressionMethods.Deflate;
+				HttpWebRequest request = (HttpWebRequest)WebRequest.Create (App.GetApiUrl (uri));
+				request.AutomaticDecompression = DecompressionMethods.GZip | DecompressionMethods.Deflate;
 				// 12000 ms is 12 seconds, applied to both the connection and stream reads and
 				// writes.
-				Api.Timeout = HttpWebRequestTimeout;
-				Api.ReadWriteTimeout = HttpWebRequestTimeout;
+				request.Timeout = HttpWebRequestTimeout;
+				request.ReadWriteTimeout = HttpWebRequestTimeout;
 				// construct post string
 				byte[] bytes = Encoding.UTF8.GetBytes (post);
-				Api.Method = "POST";
-				Api.ContentLength = bytes.Length;
-				Api.ContentType = "application/x-www-form-urlencoded";
-				Api.Headers.Add ("Accept-Encoding", "gzip,deflate,sdch");
-				using (Stream reqStream = Api.GetRequestStream ())
+				request.Method = "POST";
+				request.ContentLength = bytes.Length;
+				request.ContentType = "application/x-www-form-urlencoded";
+				request.Headers.Add ("Accept-Encoding", "gzip,deflate,sdch");
+				using (Stream reqStream = request.GetRequestStream ())
 				{
 					reqStream.Write (bytes, 0, bytes.Length);
 					reqStream.Close ();
 				}
-				using (HttpWebResponse resp = (HttpWebResponse)Api.GetResponse ())
+				using (HttpWebResponse resp = (HttpWebResponse)request.GetResponse ())
 				{
 					if (resp.StatusCode == System.Net.HttpStatusCode.OK) {
 						using (Stream respStream = resp.GetResponseStream ())
@@ -416,9 +416,8 @@ namespace beldaLix
 		/// </summary>
 		public static string GetDefaultLanguage(string defLang)
 		{
-			string result = "en-us";
+			string result = "zh-hk";
 			Java.Util.Locale def = Java.Util.Locale.Default;
-			result = "zh-hk";
 			if (def.Language == Java.Util.Locale.English.Language)
 				result = "en-us";
 			else if (def.Language == Java.Util.Locale.SimplifiedChinese.Language && def.Country == "CN")
