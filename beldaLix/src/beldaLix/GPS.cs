@@ -19,8 +19,7 @@ namespace beldaLix
             // Clamping to 1 keeps rounding error from pushing Asin past its domain for nearly
             // antipodal points, which would return NaN.
             double c = 2 * Math.Asin(Math.Min(1, Math.Sqrt(a)));
-            double d = R * c;
-            return d;
+            return R * c;
         }
 
         public static double ToRadian(double val)

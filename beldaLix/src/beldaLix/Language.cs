@@ -11,7 +11,7 @@ namespace beldaLix
     {
         public static int GetLanguageCount()
         {
-            return Languages.Select(x => x).Count();
+            return Languages.Count;
         }
 
         /// <summary>
@@ -60,7 +60,7 @@ namespace beldaLix
                         {
                             // An empty App.Languages means no filter, so every language is
                             // accepted; otherwise only the listed ids are loaded.
-                            if (App.Languages.Select(x => x).Count()==0 || App.Languages.IndexOf(node.Name) != -1)
+                            if (App.Languages.Count == 0 || App.Languages.IndexOf(node.Name) != -1)
                             {
                                 Dictionary<string, string> dict = null;
                                 foreach (Dictionary<string, string> ld in languages)

@@ -39,8 +39,7 @@ namespace beldaLix
                 for (int i = 0; i < Tracks.Count; i++)
                 {
                     var tr = Tracks[i];
-                    double tmp = (DateTime.Now - tr.Taken).TotalMilliseconds;
-                    if (tmp <= TrackTimeMax)
+                    if ((DateTime.Now - tr.Taken).TotalMilliseconds <= TrackTimeMax)
                         break;
                     c++;
                 }
