@@ -70,50 +70,50 @@ namespace beldaLix
                         {
                             id = GetIntValue("id", q);
                         }
-                        TrafficOffence i = null;
+                        TrafficOffence offence = null;
 
                         if (action == "save")
                         {
-                            i = new TrafficOffence();
-                            i.Date = GetDateTimeValue("TrafficOffenceDate", q);
-                            i.LicensePlate = GetStringValue("LicensePlate", q);
-                            i.Transaction = GetStringValue("Transaction", q);
-                            i.Code = GetStringValue("Code", q);
-                            i.FixedPenalty = GetStringValue("FixedPenalty", q);
-                            i.Points = GetStringValue("Points", q);
-                            i.Road = GetStringValue("Road", q);
-                            i.Location = GetStringValue("Location", q);
-                            i.Officer = GetStringValue("Officer", q);
-                            i.Unit = GetStringValue("Unit", q);
+                            offence = new TrafficOffence();
+                            offence.Date = GetDateTimeValue("TrafficOffenceDate", q);
+                            offence.LicensePlate = GetStringValue("LicensePlate", q);
+                            offence.Transaction = GetStringValue("Transaction", q);
+                            offence.Code = GetStringValue("Code", q);
+                            offence.FixedPenalty = GetStringValue("FixedPenalty", q);
+                            offence.Points = GetStringValue("Points", q);
+                            offence.Road = GetStringValue("Road", q);
+                            offence.Location = GetStringValue("Location", q);
+                            offence.Officer = GetStringValue("Officer", q);
+                            offence.Unit = GetStringValue("Unit", q);
                             // With an id, an index past the end of the list does not fail. The
                             // record is appended instead, so a stale index from the page still
                             // saves the data. A negative id other than -1 is not checked here.
-                            if (id != -1 && i.Points != "")
+                            if (id != -1 && offence.Points != "")
                             {
-                                TrafficOffence j = null;
+                                TrafficOffence editedOffence = null;
                                 if (id < MyAppActivity.TrafficOffences.items.Count())
                                 {
-                                    j = MyAppActivity.TrafficOffences.items[id];
+                                    editedOffence = MyAppActivity.TrafficOffences.items[id];
                                 }
-                                if (j == null)
+                                if (editedOffence == null)
                                 {
-                                    MyAppActivity.TrafficOffences.items.Add(i);
+                                    MyAppActivity.TrafficOffences.items.Add(offence);
                                 }
                                 else
                                 {
                                     // Fields are copied onto the existing object rather than
                                     // replacing it in the list, so other references to that record
                                     // see the edit.
-                                    j.Date = i.Date;
-                                    j.LicensePlate = i.LicensePlate;
-                                    j.Transaction = i.Transaction;
-                                    j.Code = i.Code;
-                                    j.FixedPenalty = i.FixedPenalty;
-                                    j.Points = i.Points;
-                                    j.Road = i.Road;
-                                    j.Location = i.Location;
-                                    j.Officer = i.Officer;
-                                    j.Unit = i.Unit;
+                                    editedOffence.Date = offence.Date;
+                                    editedOffence.LicensePlate = offence.LicensePlate;
+                                    editedOffence.Transaction = offence.Transaction;
+                                    editedOffence.Code = offence.Code;
+                                    editedOffence.FixedPenalty = offence.FixedPenalty;
+                                    editedOffence.Points = offence.Points;
+                                    editedOffence.Road = offence.Road;
+                                    editedOffence.Location = offence.Location;
+                                    editedOffence.Officer = offence.Officer;
+                                    editedOffence.Unit = offence.Unit;
                                 }
                             }
                             else
@@ -121,9 +121,9 @@ namespace beldaLix
                                 // A record with empty Points, new or edited, is dropped without an
                                 // error. The listing later calls int.Parse on Points, so an empty
                                 // value would make that parse throw.
-                                if (i.Points != "")
+                                if (offence.Points != "")
                                 {
-                                    MyAppActivity.TrafficOffences.items.Add(i);
+                                    MyAppActivity.TrafficOffences.items.Add(offence);
                                 }
                             }
                         }
@@ -156,18 +156,18 @@ namespace beldaLix
                             int amt = 0;
                             StringBuilder sbl = new StringBuilder();
                             int index = 0;
-                            foreach (TrafficOffence i in MyAppActivity.TrafficOffences.items)
+                            foreach (TrafficOffence offence in MyAppActivity.TrafficOffences.items)
                             {
                                 bool active = false;
                                 // A record counts toward the total only for two years from its
                                 // date. For example, points dated 2 years and 1 day ago are shown
                                 // greyed out as "inactive" and are not added to amt.
-                                if (i.Date.AddYears(2) > DateTime.Now)
+                                if (offence.Date.AddYears(2) > DateTime.Now)
                                 {
                                     // Points must be a whole number. A non-numeric value throws
                                     // here, and the outer catch turns the whole listing into a
                                     // "failed" reply.
-                                    amt += int.Parse(i.Points);
+                                    amt += int.Parse(offence.Points);
                                     active = true;
                                 }
                                 // The li id is the record's position in the sorted list, and it
@@ -178,13 +178,13 @@ namespace beldaLix
                                     sbl.Append(" class=\"inactive\"");
                                 }
                                 sbl.Append("><span class=\"dateBlock\">");
-                                sbl.Append("<h4>" + i.Date.Day + "</h4>");
-                                sbl.Append("<small><strong>" + GetMonth(i.Date) + "</strong> " + i.Date.Year + "</small></span>");
+                                sbl.Append("<h4>" + offence.Date.Day + "</h4>");
+                                sbl.Append("<small><strong>" + GetMonth(offence.Date) + "</strong> " + offence.Date.Year + "</small></span>");
                                 // User-entered text is HTML-encoded before it goes into the
                                 // markup. The date parts are numbers or come from GetMonth and are
                                 // not encoded.
-                                sbl.Append("<h3>" + WebUtility.HtmlEncode(i.Road) + "</h3>");
-                                sbl.Append("<p class=\"ui-li-aside\"><strong>" + WebUtility.HtmlEncode(i.Points) + "</strong><small> " + App.lang.GetString("STR_POINTSYSTEM_RECORD_2") + "</small><small class=\"subInfo red\">$" + WebUtility.HtmlEncode(i.FixedPenalty) + "</small></p>");
+                                sbl.Append("<h3>" + WebUtility.HtmlEncode(offence.Road) + "</h3>");
+                                sbl.Append("<p class=\"ui-li-aside\"><strong>" + WebUtility.HtmlEncode(offence.Points) + "</strong><small> " + App.lang.GetString("STR_POINTSYSTEM_RECORD_2") + "</small><small class=\"subInfo red\">$" + WebUtility.HtmlEncode(offence.FixedPenalty) + "</small></p>");
                                 sbl.Append("</li>");
                                 index++;
                             }

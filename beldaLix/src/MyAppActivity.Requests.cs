@@ -49,18 +49,18 @@ namespace beldaLix
 
 				if (url == "/be")
 				{
-					string zFunction = GetStringValue("function", q);
+					string function = GetStringValue("function", q);
 
-					if (zFunction == "Map")
+					if (function == "Map")
 					{
-						string zAction = GetStringValue("action", q);
-						if (zAction == "GetMapMarkers")
+						string action = GetStringValue("action", q);
+						if (action == "GetMapMarkers")
 						{
 							Type = GetStringValue("Type", q);
 							Subtype = GetStringValue("Subtype", q);
 						}
 					}
-					else if (zFunction == "CurrentLocation")
+					else if (function == "CurrentLocation")
 					{
 						string CurrentLocationCallback = GetStringValue("CurrentLocationCallback", q);
 
@@ -77,7 +77,7 @@ namespace beldaLix
 
 					// Settings
 
-					else if (zFunction == "Settings")
+					else if (function == "Settings")
 					{
 						string Country = GetStringValue("country", q);
 						string MeasurementUnits = GetStringValue("MeasurementUnits", q);
@@ -111,7 +111,7 @@ namespace beldaLix
 						
 					// Facebook
 
-					else if (zFunction == "Facebook")
+					else if (function == "Facebook")
 					{
 						string action = GetStringValue("action", q);
 
@@ -127,7 +127,7 @@ namespace beldaLix
 
 					// Vehicle
 
-					else if (zFunction == "LoadVehicle")
+					else if (function == "LoadVehicle")
 					{
 						string LicensePlate = GetStringValue("LicensePlate", q);
 
@@ -189,7 +189,7 @@ namespace beldaLix
 
 						return sbJs.ToString();
 					}
-					else if (zFunction == "VehicleEdit")
+					else if (function == "VehicleEdit")
 					{
 						string action = GetStringValue("action", q);
 
@@ -359,7 +359,7 @@ namespace beldaLix
 
 					// Park Assist
 
-					else if (zFunction == "ParkingAssistant")
+					else if (function == "ParkingAssistant")
 					{
 						string action = GetStringValue("action", q);
 
@@ -553,7 +553,7 @@ namespace beldaLix
 
 					// Gas Prices
 
-					else if (zFunction == "GasPrices")
+					else if (function == "GasPrices")
 					{
 						string gradeSelected = GetStringValue("grade", q);
 						if ((App.Settings as DriversAppSettings).GasGrade != gradeSelected)
@@ -628,11 +628,11 @@ namespace beldaLix
 								
 								// Create Icon
 
-								IconStyle Ricon = Icons[""];
-								if (Icons.ContainsKey((subtype.ToLower() + " " + place.Type.ToLower()))) Ricon = Icons[subtype.ToLower() + " " + place.Type.ToLower()];
-								else if (Icons.ContainsKey(place.Type.ToLower())) Ricon = Icons[place.Type.ToLower()];
+								IconStyle icon = Icons[""];
+								if (Icons.ContainsKey((subtype.ToLower() + " " + place.Type.ToLower()))) icon = Icons[subtype.ToLower() + " " + place.Type.ToLower()];
+								else if (Icons.ContainsKey(place.Type.ToLower())) icon = Icons[place.Type.ToLower()];
 
-								if (Ricon.Class == "gasstation") Ricon.Class = "gasstationA gasstation";
+								if (icon.Class == "gasstation") icon.Class = "gasstationA gasstation";
 
 								// Create listing item .......
 
@@ -675,7 +675,7 @@ namespace beldaLix
 								sbHtml.Append(@"<h4><span class=""unit"">$</span><span class=""price"">$" + lowestPrice + @"</span><span class=""sup""><span class=""up"">9</span><span class=""down"">10</span></span></h4>");
 								sbHtml.Append(@"</span><small><strong>" + lastUpdated + @"</strong> ago</small></span>");
 
-								sbHtml.Append(@"<span class=""gasStationSmallIconBlock alignWithTitle " + Ricon.Class + @"""></span>");
+								sbHtml.Append(@"<span class=""gasStationSmallIconBlock alignWithTitle " + icon.Class + @"""></span>");
 								sbHtml.Append(@"<h3>" + HttpUtility.HtmlEncode(place.Title) + @"</h3><p>" + HttpUtility.HtmlEncode(place.Subtitle) + @"</p>");
 								sbHtml.Append(@"<small class=""meterIndicator"">" + string.Format("{0:0.0}", Math.Truncate(KmMiles(distanceToCenter) * 10) / 10) + @" <span>" + t("STR_KM_MILE") + @"</span></small>");
 								sbHtml.Append(@"<span class=""listingRatingPercentageBar""><span id=""GasStation_Vote_" + place.LatLng ().Replace(",", "_").Replace("-", "_").Replace(".", "_") + @""" style=""height: " + voteLeft + @"%;"" class=""correct""></span></span>");					
@@ -702,7 +702,7 @@ namespace beldaLix
 
 					// FuelConsumption
 
-					else if (zFunction == "FuelConsumptionEdit")
+					else if (function == "FuelConsumptionEdit")
 					{
 						string action = GetStringValue("action", q);
 						string LicensePlate = GetStringValue("LicensePlate", q);
@@ -768,7 +768,7 @@ namespace beldaLix
 
 						bReload = true;
 					}
-					else if (zFunction == "FuelConsumptionListing")
+					else if (function == "FuelConsumptionListing")
 					{
 						string LicensePlate = GetStringValue("LicensePlate", q);
 						Vehicle vehicle = null;
@@ -836,13 +836,13 @@ namespace beldaLix
 								decimal amount = 0m;
 								if (decimal.TryParse(fuelConsumption.TotalSale, out amount)) totalSale += amount;
 
-								double price = 0;
+								double liter = 0;
 								double pricePerLitre = 0;
-								if (double.TryParse(fuelConsumption.Amount, out price)) 
+								if (double.TryParse(fuelConsumption.Amount, out liter)) 
 								{
-									totalUnit += price;
+									totalUnit += liter;
 
-									if ((amount != 0m) && (price != 0)) pricePerLitre = (double)((double)amount / price);
+									if ((amount != 0m) && (liter != 0)) pricePerLitre = (double)((double)amount / liter);
 								}
 	
 								sbHtml.Append(@"<li id=""" + i2 + @"""><span class=""dateBlock"">");
@@ -895,7 +895,7 @@ namespace beldaLix
 
 					// Expense
 
-					else if (zFunction == "ExpenseEdit")
+					else if (function == "ExpenseEdit")
 					{
 						string action = GetStringValue("action", q);
 						string LicensePlate = GetStringValue("LicensePlate", q);
@@ -955,7 +955,7 @@ namespace beldaLix
 						
 						bReload = true;
 					}
-					else if (zFunction == "ExpenseListing")
+					else if (function == "ExpenseListing")
 					{
 						string LicensePlate = GetStringValue("LicensePlate", q);
 						Vehicle vehicle = null;
@@ -1031,7 +1031,7 @@ namespace beldaLix
 
 					// PointSystem
 
-					else if (zFunction == "PointSystemEdit")
+					else if (function == "PointSystemEdit")
 					{
 						string action = GetStringValue("action", q);
 						
@@ -1085,7 +1085,7 @@ namespace beldaLix
 						
 						bReload = true;
 					}
-					else if (zFunction == "PointSystemListing")
+					else if (function == "PointSystemListing")
 					{
 						StringBuilder sbJs = new StringBuilder();
 						if (PointSystems.items.Count > 0)
@@ -1136,7 +1136,7 @@ namespace beldaLix
 
 					// Maintenance
 
-					else if (zFunction == "MaintenanceEdit")
+					else if (function == "MaintenanceEdit")
 					{
 						string action = GetStringValue("action", q);
 						string LicensePlate = GetStringValue("LicensePlate", q);
@@ -1197,7 +1197,7 @@ namespace beldaLix
 						
 						bReload = true;
 					}
-					else if (zFunction == "MaintenanceListing")
+					else if (function == "MaintenanceListing")
 					{
 						string LicensePlate = GetStringValue("LicensePlate", q);
 						Vehicle vehicle = null;
@@ -1282,7 +1282,7 @@ namespace beldaLix
 
 					// Todo
 
-					else if (zFunction == "TodoEdit")
+					else if (function == "TodoEdit")
 					{
 						string action = GetStringValue("action", q);
 
@@ -1328,7 +1328,7 @@ namespace beldaLix
 						
 						bReload = true;
 					}
-					else if (zFunction == "TodoListing")
+					else if (function == "TodoListing")
 					{
 						StringBuilder sbJs = new StringBuilder();
 						if (Todos.items.Count > 0)
@@ -1365,7 +1365,7 @@ namespace beldaLix
 
 					// Reports
 
-					else if (zFunction == "Reports")
+					else if (function == "Reports")
 					{
 						string LicensePlate = GetStringValue("LicensePlate", q);
 						DateTime ReportDate = GetDateTimeValue("ReportDate", q);
@@ -1494,7 +1494,7 @@ namespace beldaLix
 
 					// Show usage, promotions, or events within running text
 
-					else if (zFunction == "RunningText")
+					else if (function == "RunningText")
 					{
 						try 
 						{
@@ -1528,7 +1528,7 @@ namespace beldaLix
 
 					// Find place
 
-					else if (zFunction == "Place")
+					else if (function == "Place")
 					{
 						string action = GetStringValue("action", q);
 						string listingId = GetStringValue("id", q);
@@ -1580,13 +1580,13 @@ namespace beldaLix
 
 									if (Icons.ContainsKey((subtype.ToLower() + " " + place.Type.ToLower())))
 									{
-										IconStyle Ricon = Icons[subtype.ToLower() + " " + place.Type.ToLower()];
-										myIcon = "&icon=" + HttpUtility.UrlEncode(Ricon.Class, Encoding.UTF8);
+										IconStyle icon = Icons[subtype.ToLower() + " " + place.Type.ToLower()];
+										myIcon = "&icon=" + HttpUtility.UrlEncode(icon.Class, Encoding.UTF8);
 									}
 									else if (Icons.ContainsKey(place.Type.ToLower()))
 									{
-										IconStyle Ricon = Icons[place.Type.ToLower()];
-										myIcon = "&icon=" + HttpUtility.UrlEncode(Ricon.Class, Encoding.UTF8).Replace("+", "%20");
+										IconStyle icon = Icons[place.Type.ToLower()];
+										myIcon = "&icon=" + HttpUtility.UrlEncode(icon.Class, Encoding.UTF8).Replace("+", "%20");
 									}
 
 									sb.Append(@"UI('/Api/UI/Place/Details?ll=" + ll + @"&myll=" + myll + units + myIcon + myIconStyle + @"');");
@@ -1602,7 +1602,7 @@ namespace beldaLix
 
 					// Do voting
 
-					else if (zFunction == "Vote")
+					else if (function == "Vote")
 					{
 						string type = GetStringValue("type", q);
 
@@ -1628,7 +1628,7 @@ namespace beldaLix
 
 					// Handler for Nearby listing
 
-					else if (zFunction == "Nearby")
+					else if (function == "Nearby")
 					{
 						string type = GetStringValue("type", q);
 						int force = GetIntValue("force", q);
@@ -1708,7 +1708,7 @@ namespace beldaLix
 
 												// Create Icon
 
-												IconStyle Ricon = Icons[""];
+												IconStyle icon = Icons[""];
 												if (place.Type == "custom")
 												{
                                                     count++;
@@ -1720,22 +1720,22 @@ namespace beldaLix
 												}
 												else
 												{
-													if (Icons.ContainsKey((subtype.ToLower() + " " + place.Type.ToLower()))) Ricon = Icons[subtype.ToLower() + " " + place.Type.ToLower()];
-													else if (Icons.ContainsKey(place.Type.ToLower())) Ricon = Icons[place.Type.ToLower()];
+													if (Icons.ContainsKey((subtype.ToLower() + " " + place.Type.ToLower()))) icon = Icons[subtype.ToLower() + " " + place.Type.ToLower()];
+													else if (Icons.ContainsKey(place.Type.ToLower())) icon = Icons[place.Type.ToLower()];
 												}
 
-												string i = NearbyPlaces.Count + "rs";	// (r)esult, (s)earch
-												if (place.Phone != "") i += "p";		// phone no.
-												if (place.Url != "") i += "u";			// has url
-												i += "d";								// (d)rive
+												string listingId = NearbyPlaces.Count + "rs";	// (r)esult, (s)earch
+												if (place.Phone != "") listingId += "p";		// phone no.
+												if (place.Url != "") listingId += "u";			// has url
+												listingId += "d";								// (d)rive
 
-                                                double MilesFromCenter = GPS.Distance(Lat, Lng, place.Lat, place.Lng, DistanceType.Kilometers);
-                                                string Meter = String.Format("{0:0.0}", Math.Truncate(KmMiles(MilesFromCenter) * 10) / 10);
+                                                double distanceToCenter = GPS.Distance(Lat, Lng, place.Lat, place.Lng, DistanceType.Kilometers);
+                                                string Meter = String.Format("{0:0.0}", Math.Truncate(KmMiles(distanceToCenter) * 10) / 10);
                                                 string MeterTitle = t("STR_KM_MILE");
-                                                if ((int)(App.Settings as DriversAppSettings).Units == 0 && MilesFromCenter < 1)
+                                                if ((int)(App.Settings as DriversAppSettings).Units == 0 && distanceToCenter < 1)
                                                 {
-                                                    MilesFromCenter = MilesFromCenter * 1000;
-                                                    Meter = String.Format("{0:0}", Math.Truncate(KmMiles(MilesFromCenter) * 10) / 10);
+                                                    distanceToCenter = distanceToCenter * 1000;
+                                                    Meter = String.Format("{0:0}", Math.Truncate(KmMiles(distanceToCenter) * 10) / 10);
                                                     MeterTitle = t("STR_M");
                                                 }
 
@@ -1757,9 +1757,9 @@ namespace beldaLix
 													voteLeft = voteRight = 50;
 												}
 
-												sb.Append(@"<li id=""" + i + @""">");
+												sb.Append(@"<li id=""" + listingId + @""">");
 												
-												sb.Append(@"<span class=""adjacentIconBlock " + Ricon.Class + @"""></span>");
+												sb.Append(@"<span class=""adjacentIconBlock " + icon.Class + @"""></span>");
 												sb.Append(@"<h3>" + HttpUtility.HtmlEncode(place.Title.Replace("&","")) + @"</h3>");
 												sb.Append(@"<p>" + HttpUtility.HtmlEncode(place.Subtitle) + @"</p>");
 												sb.Append(@"<small class=""meterIndicator"">" + Meter + @" <span>" + MeterTitle + @"</span></small>");

@@ -1927,8 +1927,8 @@ $(function(){
 			{                
 				FuelPrice fuelPriceRegular = new FuelPrice();
 				FuelPrice fuelPricePremium = new FuelPrice();
-				FuelPrice fuelPricediesel = new FuelPrice();
-                bool Success = GetGasPrices(ref fuelPriceRegular, ref fuelPricePremium, ref fuelPricediesel);
+				FuelPrice fuelPriceDiesel = new FuelPrice();
+                bool Success = GetGasPrices(ref fuelPriceRegular, ref fuelPricePremium, ref fuelPriceDiesel);
 
 				UIHtml.Append(@"
 <script>
@@ -2081,7 +2081,7 @@ function DrawChart()
         $(barChartCanvas).css('height', barChartCanvasCssHeight);
     }   
 
-    var data03 = [" + fuelPricediesel.Caltex + ", " + fuelPricediesel.Shell + ", " + fuelPricediesel.Esso + ", " + fuelPricediesel.Sinopec + ", " + fuelPricediesel.PetroChina + @"];
+    var data03 = [" + fuelPriceDiesel.Caltex + ", " + fuelPriceDiesel.Shell + ", " + fuelPriceDiesel.Esso + ", " + fuelPriceDiesel.Sinopec + ", " + fuelPriceDiesel.PetroChina + @"];
     var bar03 = new RGraph.Bar('barChart03', data03);
     bar03.Set('chart.background.grid.vlines', false);
     bar03.Set('chart.background.grid.autofit.numhlines', 10);
@@ -2107,8 +2107,8 @@ function DrawChart()
     bar03.Set('chart.labels.above.size', titleSize);
     bar03.Set('chart.xlabels.offset', xlabelOffset);
     bar03.Set('chart.units.pre', '$');
-    bar03.Set('chart.ymin', " + (fuelPricediesel.Caltex - 2) + @");
-    bar03.Set('chart.ymax', " + (fuelPricediesel.Caltex + 1) + @");
+    bar03.Set('chart.ymin', " + (fuelPriceDiesel.Caltex - 2) + @");
+    bar03.Set('chart.ymax', " + (fuelPriceDiesel.Caltex + 1) + @");
     bar03.Set('chart.ylabels', false);
     bar03.Set('chart.numyticks', 5);
     bar03.Set('chart.scale.decimals', 2);
