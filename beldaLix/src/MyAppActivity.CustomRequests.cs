@@ -43,7 +43,7 @@ namespace beldaLix
                         // The language is written to both the live App.Language and the persisted
                         // settings, so the reload below picks it up and the saved copy matches it.
                         App.Language = App.Settings.Language = GetStringValue("lang", q);
-                        ((PelleDorSettings)App.Settings).RealTimeFuelPrice = GetStringValue("RealTimeFuelPrice", q) == "on" ? true : false;
+                        ((PelleDorSettings)App.Settings).RealTimeFuelPrice = GetStringValue("RealTimeFuelPrice", q) == "on";
                         // The settings are saved locally before the online backup is attempted, so
                         // a failed backup does not lose the local change.
                         App.Save();
@@ -91,13 +91,13 @@ namespace beldaLix
                             if (id != -1 && offence.Points != "")
                             {
                                 TrafficOffence editedOffence = null;
-                                if (id < MyAppActivity.TrafficOffences.items.Count())
+                                if (id < TrafficOffences.items.Count())
                                 {
-                                    editedOffence = MyAppActivity.TrafficOffences.items[id];
+                                    editedOffence = TrafficOffences.items[id];
                                 }
                                 if (editedOffence == null)
                                 {
-                                    MyAppActivity.TrafficOffences.items.Add(offence);
+                                    TrafficOffences.items.Add(offence);
                                 }
                                 else
                                 {
@@ -123,7 +123,7 @@ namespace beldaLix
                                 // value would make that parse throw.
                                 if (offence.Points != "")
                                 {
-                                    MyAppActivity.TrafficOffences.items.Add(offence);
+                                    TrafficOffences.items.Add(offence);
                                 }
                             }
                         }
@@ -132,16 +132,16 @@ namespace beldaLix
                             // An index past the end is ignored, so deleting twice or deleting a
                             // stale index is harmless. A negative id other than -1 would still
                             // reach RemoveAt and throw.
-                            if (id < MyAppActivity.TrafficOffences.items.Count())
+                            if (id < TrafficOffences.items.Count())
                             {
-                                MyAppActivity.TrafficOffences.items.RemoveAt(id);
+                                TrafficOffences.items.RemoveAt(id);
                             }
                         }
                         // The list is kept newest first after every save or delete. The index
                         // shown in the listing is the position in this sorted list, and the page
                         // sends that position back as "id".
-                        MyAppActivity.TrafficOffences.items = MyAppActivity.TrafficOffences.items.OrderByDescending(x => x.Date).ToList();
-                        ((Items<TrafficOffence>)MyAppActivity.TrafficOffences).Save();
+                        TrafficOffences.items = TrafficOffences.items.OrderByDescending(x => x.Date).ToList();
+                        TrafficOffences.Save();
                         success = true;
                     }
                     else if (function == "PointSystemListing")
@@ -156,7 +156,7 @@ namespace beldaLix
                             int amt = 0;
                             StringBuilder sbl = new StringBuilder();
                             int index = 0;
-                            foreach (TrafficOffence offence in MyAppActivity.TrafficOffences.items)
+                            foreach (TrafficOffence offence in TrafficOffences.items)
                             {
                                 bool active = false;
                                 // A record counts toward the total only for two years from its
@@ -640,7 +640,6 @@ namespace beldaLix
                         sb.Append(GetJsonJS(sboutput.ToString()));
                         sb.Append("\",\"js\":\"");
 
-                        sb.Append("");
                         sb.Append("\"}");
 
                         return sb.ToString();

@@ -98,7 +98,7 @@ namespace beldaLix
 							else (App.Settings as DriversAppSettings).Units = DriversAppSettings.MeasurementUnits.USCustomary;
 						}
 
-                        (App.Settings as DriversAppSettings).RealTimeFuelPrice = GetStringValue("RealTimeFuelPrice", q) == "on" ? true : false;
+                        (App.Settings as DriversAppSettings).RealTimeFuelPrice = GetStringValue("RealTimeFuelPrice", q) == "on";
 
 						App.Settings.Save();
 
@@ -117,7 +117,7 @@ namespace beldaLix
 
 						if (action == "Login")
 						{
-							(App.Activity as Activity).RunOnUiThread (() => {
+							RunOnUiThread (() => {
 								FacebookLogin ();
 							});
 
@@ -394,7 +394,7 @@ namespace beldaLix
 
 							DateTime Expiring = (App.Settings as DriversAppSettings).ParkingAssistant.ExpireDate.AddMinutes(-CarParkAlertTimeMin);
 
-                            (App.Activity as Activity).RunOnUiThread
+                            RunOnUiThread
                             (() =>
                                 {
                                     AlarmManager alarmManager = GetSystemService(AlarmService) as AlarmManager;
@@ -477,7 +477,7 @@ namespace beldaLix
 
 							if ((App.Settings as DriversAppSettings).ParkingAssistant.ExpireDate < DateTime.Now) return @"{""status"":""failed"",""js"":""MessageBox('" + t("STR_SET_START_DATE") + @"');""}";
 
-                            (App.Activity as Activity).RunOnUiThread
+                            RunOnUiThread
                             (() =>
                             {
                                 AlarmManager alarmManager = GetSystemService(AlarmService) as AlarmManager;
@@ -520,13 +520,13 @@ namespace beldaLix
 							StringBuilder sbJs = new StringBuilder();
 							sbJs.Append("{\"status\":\"ok\",\"js\":\"");
 							sbJs.Append("StartMeterCountdown(" + GetJSDate((App.Settings as DriversAppSettings).ParkingAssistant.StartDate) + ", " + GetJSDate((App.Settings as DriversAppSettings).ParkingAssistant.ExpireDate) + ");");
-							sbJs.Append("\"}");;
+							sbJs.Append("\"}");
 
 							return sbJs.ToString();
 						}
 						else if (action == "ParkingCountDownStop")
 						{
-							(App.Activity as Activity).RunOnUiThread(
+							RunOnUiThread(
 								() => 
 								{
 									if ((App.Settings as DriversAppSettings).ParkingAssistant.Parking == DriversAppSettings.ParkingAssistantSettings.ParkingType.CarPark
@@ -730,7 +730,7 @@ namespace beldaLix
 							fuelConsumption.Date = GetDateTimeValue ("FuelConsumptionDate", q);
 							fuelConsumption.Brand = GetStringValue("Brand", q);
 							fuelConsumption.Odometer = GetStringValue("Odometer", q).Trim();
-							fuelConsumption.FullTank = (GetStringValue("FullTank", q) == "yes") ? true : false;
+							fuelConsumption.FullTank = GetStringValue("FullTank", q) == "yes";
 							fuelConsumption.Amount = GetStringValue("FuelAmount", q).Trim();
 							fuelConsumption.Price = GetStringValue("FuelPrice", q).Trim();
 							fuelConsumption.Discount = GetStringValue("Discount", q).Trim();
@@ -842,7 +842,7 @@ namespace beldaLix
 								{
 									totalUnit += liter;
 
-									if ((amount != 0m) && (liter != 0)) pricePerLitre = (double)((double)amount / liter);
+									if ((amount != 0m) && (liter != 0)) pricePerLitre = (double)amount / liter;
 								}
 	
 								sbHtml.Append(@"<li id=""" + i2 + @"""><span class=""dateBlock"">");

@@ -647,14 +647,12 @@ $(function(){
 				}
 
 				if (!String.IsNullOrEmpty (curVehicle.PurchaseDate)) {
-					DateTime dt1 = DateTime.Parse (curVehicle.PurchaseDate);
-					SetVariable ("VAR_UPDATEPURCHASEDATE", "UpdatePurchaseDate(" + GetJSDate (dt1) + ");");
+					SetVariable ("VAR_UPDATEPURCHASEDATE", "UpdatePurchaseDate(" + GetJSDate (DateTime.Parse (curVehicle.PurchaseDate)) + ");");
 				} else {
 					SetVariable ("VAR_UPDATEPURCHASEDATE", "UpdatePurchaseDate();");
 				}
 				if (!String.IsNullOrEmpty (curVehicle.InsuranceExpirationDate)) {
-					DateTime dt2 = DateTime.Parse (curVehicle.InsuranceExpirationDate);
-					SetVariable ("VAR_UPDATEINSURANCEEXPIRATIONDATE", "UpdateInsuranceExpirationDate(" + GetJSDate (dt2) + ");");
+					SetVariable ("VAR_UPDATEINSURANCEEXPIRATIONDATE", "UpdateInsuranceExpirationDate(" + GetJSDate (DateTime.Parse (curVehicle.InsuranceExpirationDate)) + ");");
 				} else {
 					SetVariable ("VAR_UPDATEINSURANCEEXPIRATIONDATE", "UpdateInsuranceExpirationDate();");
 				}

@@ -322,8 +322,7 @@ namespace beldaLix
             // every device.
             url = App.GetApiUrl("/PlacesByRadius?ll=" + LatLng(latitude, longitude) + "&type=" + Type + "&subtype=" + Subtype + "&r=" + RadiusInKM.ToString(CultureInfo.InvariantCulture));
 
-            ThreadStart ts = new ThreadStart(LoadMarkers);
-            thread = new Thread(ts);
+            thread = new Thread(LoadMarkers);
             thread.Start();
         }
 
