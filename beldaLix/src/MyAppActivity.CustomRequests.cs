@@ -222,8 +222,7 @@ namespace beldaLix
                         try
                         {
                             HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create(App.GetApiUrl("/JourneyTimeIndicators?LocationId=" + LocationId));
-                            // The timeout is in milliseconds, so 12000 is 12 seconds.
-                            request.Timeout = 12000;
+                            request.Timeout = Api.HttpWebRequestTimeout;
                             // Gzip and deflate responses are decompressed automatically before the
                             // JSON is read.
                             request.AutomaticDecompression = DecompressionMethods.GZip | DecompressionMethods.Deflate;
@@ -422,7 +421,7 @@ namespace beldaLix
                         try
                         {
                             HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create(App.GetApiUrl("/JourneyTimeIndicators?LocationId=" + LocationId));
-                            request.Timeout = 12000;
+                            request.Timeout = Api.HttpWebRequestTimeout;
                             request.AutomaticDecompression = DecompressionMethods.GZip | DecompressionMethods.Deflate;
                             using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
                             {
@@ -489,7 +488,7 @@ namespace beldaLix
                         try
                         {
                             HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create(App.GetApiUrl("/SpecialTrafficNewsMessages"));
-                            request.Timeout = 12000;
+                            request.Timeout = Api.HttpWebRequestTimeout;
                             request.AutomaticDecompression = DecompressionMethods.GZip | DecompressionMethods.Deflate;
                             using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
                             {
@@ -595,7 +594,7 @@ namespace beldaLix
                             // Coordinates are sent with six decimals, for example 22.3193 becomes
                             // "22.319300", whatever the current culture's decimal separator.
                             HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create(App.GetApiUrl("/SnapshotImageNearby?ll=" + LatLng(lat, lon)));
-                            request.Timeout = 12000;
+                            request.Timeout = Api.HttpWebRequestTimeout;
                             request.AutomaticDecompression = DecompressionMethods.GZip | DecompressionMethods.Deflate;
                             using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
                             {

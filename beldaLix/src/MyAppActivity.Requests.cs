@@ -575,7 +575,7 @@ namespace beldaLix
 						try 
 						{
 							HttpWebRequest req = (HttpWebRequest)HttpWebRequest.Create(App.GetApiUrl("/GasPrices?ll=" + LatLng(Lat, Lng) + "&grade=" + gradeSelected));
-							req.Timeout = 12000;
+							req.Timeout = Api.HttpWebRequestTimeout;
 							req.AutomaticDecompression = DecompressionMethods.Deflate | DecompressionMethods.GZip;
 
 							using (HttpWebResponse Response = (HttpWebResponse)req.GetResponse()) 
@@ -1501,7 +1501,7 @@ namespace beldaLix
 							string Url = "/RunningText?RealTimeFuelPrice=" + ((App.Settings as DriversAppSettings).RealTimeFuelPrice ? "on" : "off");
 							if (App.AppId == "pelledor") Url = "/PelleDor/RunningText" + "?RealTimeFuelPrice=" + ((App.Settings as DriversAppSettings).RealTimeFuelPrice ? "on" : "off");
 							HttpWebRequest req = (HttpWebRequest)HttpWebRequest.Create(App.GetApiUrl(Url));
-							req.Timeout = 12000;
+							req.Timeout = Api.HttpWebRequestTimeout;
 							req.AutomaticDecompression = DecompressionMethods.Deflate | DecompressionMethods.GZip;
 
 							using (HttpWebResponse Response = (HttpWebResponse)req.GetResponse()) 
@@ -1671,7 +1671,7 @@ namespace beldaLix
 							try 
 							{
 								HttpWebRequest req = (HttpWebRequest)HttpWebRequest.Create(App.GetApiUrl("/Nearby?ll="+LatLng(Lat,Lng)+"&type="+type));
-								req.Timeout = 12000;
+								req.Timeout = Api.HttpWebRequestTimeout;
 								req.AutomaticDecompression = DecompressionMethods.Deflate | DecompressionMethods.GZip;
 
 								using (HttpWebResponse Response = (HttpWebResponse)req.GetResponse()) 
@@ -1732,7 +1732,7 @@ namespace beldaLix
                                                 double distanceToCenter = GPS.Distance(Lat, Lng, place.Lat, place.Lng, DistanceType.Kilometers);
                                                 string Meter = String.Format("{0:0.0}", Math.Truncate(KmMiles(distanceToCenter) * 10) / 10);
                                                 string MeterTitle = t("STR_KM_MILE");
-                                                if ((int)(App.Settings as DriversAppSettings).Units == 0 && distanceToCenter < 1)
+                                                if ((App.Settings as DriversAppSettings).Units == DriversAppSettings.MeasurementUnits.Metric && distanceToCenter < 1)
                                                 {
                                                     distanceToCenter = distanceToCenter * 1000;
                                                     Meter = String.Format("{0:0}", Math.Truncate(KmMiles(distanceToCenter) * 10) / 10);

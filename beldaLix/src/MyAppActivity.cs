@@ -335,7 +335,7 @@ namespace beldaLix
             try
             {
                 HttpWebRequest req = (HttpWebRequest)HttpWebRequest.Create(App.GetApiUrl("/FuelPrices"));
-                req.Timeout = 12000;
+                req.Timeout = Api.HttpWebRequestTimeout;
                 req.AutomaticDecompression = DecompressionMethods.Deflate | DecompressionMethods.GZip;
 
                 using (HttpWebResponse Response = (HttpWebResponse)req.GetResponse())
@@ -380,8 +380,8 @@ namespace beldaLix
             try
             {
                 HttpWebRequest r = (HttpWebRequest)WebRequest.Create(url);
-                // 12000 ms, so a request stuck on a slow network gives up after 12 seconds.
-                r.Timeout = 12000;
+                // The API's 12 seconds, so a request stuck on a slow network gives up.
+                r.Timeout = Api.HttpWebRequestTimeout;
                 r.AutomaticDecompression = DecompressionMethods.GZip | DecompressionMethods.Deflate;
                 using (HttpWebResponse s = (HttpWebResponse)r.GetResponse())
                 {
