@@ -3,7 +3,6 @@ using System.Json;
 using System.Xml.Serialization;
 
 namespace beldaLix {
-    //==============================settings===================================
     public class DriversAppSettings : Settings {
         /// <summary>
         /// None (-1) means no unit has been picked yet; it is the default until the user chooses

@@ -3,7 +3,6 @@ using System.Json;
 using System.Xml.Serialization;
 
 namespace beldaLix {
-    //===============================status====================================
     public class DriversAppStatus : Status {
         /// <summary>
         /// Serialized through the Status base, so these public fields are the stored user status

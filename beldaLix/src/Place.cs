@@ -11,8 +11,6 @@ using Android.Widget;
 using Android.Webkit;
 
 namespace beldaLix {
-    //===============================classes================================
-    //place
     public class Place {
         /// <summary>
         /// Coordinates are in decimal degrees.
