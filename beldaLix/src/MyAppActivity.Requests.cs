@@ -401,8 +401,8 @@ namespace beldaLix
 
                                     if (CarParkAlertTimeMin > 0)
                                     {
-                                        TimeSpan t2 = (App.Settings as DriversAppSettings).ParkingAssistant.ExpireDate.Subtract(DateTime.Now);
-                                        if (t2.TotalMinutes > CarParkAlertTimeMin)
+                                        TimeSpan timeLeft = (App.Settings as DriversAppSettings).ParkingAssistant.ExpireDate.Subtract(DateTime.Now);
+                                        if (timeLeft.TotalMinutes > CarParkAlertTimeMin)
                                         {
                                             Intent alarmIntent = new Intent(this, typeof(ParkingAssistantAlertService));
                                             alarmManager.Cancel(PendingIntent.GetService(this, 0, alarmIntent, PendingIntentFlags.UpdateCurrent));
@@ -452,16 +452,16 @@ namespace beldaLix
 								(App.Settings as DriversAppSettings).ParkingAssistant.StartDate = DateTime.Now;
 														
 							(App.Settings as DriversAppSettings).ParkingAssistant.MeterTime = GetStringValue("MeterTime", q);
-							int _parkingTime = 0;
-							if ((App.Settings as DriversAppSettings).ParkingAssistant.MeterTime.EndsWith(" MIN")) _parkingTime = int.Parse((App.Settings as DriversAppSettings).ParkingAssistant.MeterTime.Replace(" MIN", ""));
-							else if ((App.Settings as DriversAppSettings).ParkingAssistant.MeterTime.EndsWith(" HR")) _parkingTime = int.Parse((App.Settings as DriversAppSettings).ParkingAssistant.MeterTime.Replace(" HR", "")) * 60;
+							int parkingTime = 0;
+							if ((App.Settings as DriversAppSettings).ParkingAssistant.MeterTime.EndsWith(" MIN")) parkingTime = int.Parse((App.Settings as DriversAppSettings).ParkingAssistant.MeterTime.Replace(" MIN", ""));
+							else if ((App.Settings as DriversAppSettings).ParkingAssistant.MeterTime.EndsWith(" HR")) parkingTime = int.Parse((App.Settings as DriversAppSettings).ParkingAssistant.MeterTime.Replace(" HR", "")) * 60;
 
 							(App.Settings as DriversAppSettings).ParkingAssistant.AlertTime = GetStringValue("MeterAlertTime", q);
 							int CarParkAlertTimeMin = 0;
 							if ((App.Settings as DriversAppSettings).ParkingAssistant.AlertTime.EndsWith(" MIN")) CarParkAlertTimeMin = int.Parse((App.Settings as DriversAppSettings).ParkingAssistant.AlertTime.Replace(" MIN", ""));
 							else if ((App.Settings as DriversAppSettings).ParkingAssistant.AlertTime.EndsWith(" HR")) CarParkAlertTimeMin = int.Parse((App.Settings as DriversAppSettings).ParkingAssistant.AlertTime.Replace(" HR", "")) * 60;
 
-							(App.Settings as DriversAppSettings).ParkingAssistant.ExpireDate = (App.Settings as DriversAppSettings).ParkingAssistant.StartDate.AddMinutes(_parkingTime);
+							(App.Settings as DriversAppSettings).ParkingAssistant.ExpireDate = (App.Settings as DriversAppSettings).ParkingAssistant.StartDate.AddMinutes(parkingTime);
 							DateTime Expiring = (App.Settings as DriversAppSettings).ParkingAssistant.ExpireDate.AddMinutes(-CarParkAlertTimeMin);
 
 							string ll = GetStringValue ("ll", q);
@@ -484,8 +484,8 @@ namespace beldaLix
 
                                 if (CarParkAlertTimeMin > 0)
                                 {
-                                    TimeSpan t2 = (App.Settings as DriversAppSettings).ParkingAssistant.ExpireDate.Subtract(DateTime.Now);
-                                    if (t2.TotalMinutes > CarParkAlertTimeMin)
+                                    TimeSpan timeLeft = (App.Settings as DriversAppSettings).ParkingAssistant.ExpireDate.Subtract(DateTime.Now);
+                                    if (timeLeft.TotalMinutes > CarParkAlertTimeMin)
                                     {
                                         Intent alarmIntent = new Intent(this, typeof(ParkingAssistantAlertService));
                                         alarmManager.Cancel(PendingIntent.GetService(this, 0, alarmIntent, PendingIntentFlags.UpdateCurrent));

@@ -375,7 +375,7 @@ namespace beldaLix
             // here before doing any network work.
             if (thread != CurrentThread)
                 return;
-            List<Marker> Markers2 = new List<Marker>();
+            List<Marker> fetchedMarkers = new List<Marker>();
             bool bOk = false;
             try
             {
@@ -400,7 +400,7 @@ namespace beldaLix
                             // Subtype is lower-cased so it can form part of a drawable name, where
                             // resource names are lower case.
                             Subtype = Subtype.ToLower();
-                            Markers2.Add(new Marker(Title, Subtitle, Type, Subtype, Lat, Lng));
+                            fetchedMarkers.Add(new Marker(Title, Subtitle, Type, Subtype, Lat, Lng));
                         }
                         bOk = true;
                     }
@@ -416,20 +416,20 @@ namespace beldaLix
                 if (thread != CurrentThread)
                     return;
                 // Reconciles the current pins with the fetched list by exact position. A pin whose
-                // lat/lng is still present stays and is dropped from Markers2, a pin missing from
-                // the new list is removed, and whatever remains in Markers2 is added. Walking
-                // backwards keeps the index i valid while RemoveMarker removes entries.
+                // lat/lng is still present stays and is dropped from fetchedMarkers, a pin missing
+                // from the new list is removed, and whatever remains in fetchedMarkers is added.
+                // Walking backwards keeps the index i valid while RemoveMarker removes entries.
                 for (int i = Markers.Count() - 1; i >= 0; i--)
                 {
                     Marker m = Markers[i];
                     bool bFound = false;
-                    for (int j = Markers2.Count() - 1; j >= 0; j--)
+                    for (int j = fetchedMarkers.Count() - 1; j >= 0; j--)
                     {
-                        Marker m2 = Markers2[j];
-                        if (m.Lat == m2.Lat && m.Lng == m2.Lng)
+                        Marker fetched = fetchedMarkers[j];
+                        if (m.Lat == fetched.Lat && m.Lng == fetched.Lng)
                         {
                             bFound = true;
-                            Markers2.RemoveAt(j);
+                            fetchedMarkers.RemoveAt(j);
                             break;
                         }
                     }
@@ -439,7 +439,7 @@ namespace beldaLix
                     }
                 }
 
-                foreach (Marker m in Markers2)
+                foreach (Marker m in fetchedMarkers)
                 {
                     MarkerOptions markerOption = new MarkerOptions().SetPosition(new LatLng(m.Lat, m.Lng))
                         .SetTitle(m.Title)
@@ -523,9 +523,9 @@ namespace beldaLix
                 Android.Gms.Maps.Model.Marker m = GMarkers[i];
                 if (m.Id == id)
                 {
-                    Marker m2 = Markers[i];
+                    Marker marker = Markers[i];
                     
-                    string to = LatLng(m2.Lat, m2.Lng);
+                    string to = LatLng(marker.Lat, marker.Lng);
                     double fromLat = 0, fromLng = 0;
                     GetCurrentLocation(ref fromLat, ref fromLng);
                     string from = LatLng(fromLat, fromLng);
@@ -537,10 +537,10 @@ namespace beldaLix
                     string icon = "";
                     // Icon lookup tries "<subtype> <type>" first, then "<type>" alone, both lower
                     // case; with no match the details URL carries no icon parameter.
-                    if (Icons.ContainsKey(m2.Subtype.ToLower() + " " + m2.Type.ToLower()))
-                        icon = "&icon=" + Icons[m2.Subtype.ToLower() + " " + m2.Type.ToLower()].Class;
-                    else if (Icons.ContainsKey(m2.Type.ToLower()))
-                        icon = "&icon=" + Icons[m2.Type.ToLower()].Class;
+                    if (Icons.ContainsKey(marker.Subtype.ToLower() + " " + marker.Type.ToLower()))
+                        icon = "&icon=" + Icons[marker.Subtype.ToLower() + " " + marker.Type.ToLower()].Class;
+                    else if (Icons.ContainsKey(marker.Type.ToLower()))
+                        icon = "&icon=" + Icons[marker.Type.ToLower()].Class;
 
                     // Opens the details page for the tapped place, passing its position (ll), the
                     // current position (myll) and, for US units, "&units=US".
