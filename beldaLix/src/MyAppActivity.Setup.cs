@@ -42,8 +42,8 @@ namespace beldaLix
       {
         // App.Country and App.Language are filled only when a settings file exists; otherwise they
         // keep whatever values they held until the reset below assigns them.
-        App.Country = ((PelleDorSettings)App.Settings).Country;
-        App.Language = ((PelleDorSettings)App.Settings).Language;
+        App.Country = App.Settings.Country;
+        App.Language = App.Settings.Language;
         ((PelleDorSettings)App.Settings).Units = DriversAppSettings.MeasurementUnits.Imperial; // always use the Imperial Units for HK and CN
       }
       // Runs whenever no settings file existed or the stored country or language is outside the
@@ -52,8 +52,8 @@ namespace beldaLix
       // App, so the checks here read what was saved.
       if (!exists || App.Country != "HK" || (App.Language != "zh-hk" && App.Language != "zh-cn" && App.Language != "en-us"))
       {
-        App.Country = ((PelleDorSettings)App.Settings).Country = "HK";
-        App.Language = ((PelleDorSettings)App.Settings).Language = "zh-hk";
+        App.Country = App.Settings.Country = "HK";
+        App.Language = App.Settings.Language = "zh-hk";
         ((PelleDorSettings)App.Settings).Units = DriversAppSettings.MeasurementUnits.Imperial; // always use the Imperial Units for HK and CN
         // Persists only when a default was forced, so the corrected values are what the next start
         // loads and this branch is skipped then. When the stored settings were already valid, the
