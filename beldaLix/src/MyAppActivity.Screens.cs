@@ -1926,7 +1926,7 @@ $(function(){
 				FuelPrice fuelPriceRegular = new FuelPrice();
 				FuelPrice fuelPricePremium = new FuelPrice();
 				FuelPrice fuelPriceDiesel = new FuelPrice();
-                bool Success = GetGasPrices(ref fuelPriceRegular, ref fuelPricePremium, ref fuelPriceDiesel);
+                GetGasPrices(ref fuelPriceRegular, ref fuelPricePremium, ref fuelPriceDiesel);
 
 				UIHtml.Append(@"
 <script>
