@@ -395,7 +395,7 @@ namespace beldaLix
                                 }
                             }
                         }
-                        catch (Exception ex)
+                        catch (Exception)
                         {
 
                         }
@@ -468,7 +468,7 @@ namespace beldaLix
                                 }
                             }
                         }
-                        catch (Exception ex)
+                        catch (Exception)
                         {
 
                         }
@@ -515,7 +515,7 @@ namespace beldaLix
                                 }
                             }
                         }
-                        catch (Exception ex)
+                        catch (Exception)
                         {
 
                         }
@@ -627,7 +627,7 @@ namespace beldaLix
                             // only being swallowed.
                             bConnectionTimeout = false;
                         }
-                        catch (Exception ex)
+                        catch (Exception)
                         {
                             bConnectionTimeout = true;
                         }
@@ -662,7 +662,7 @@ namespace beldaLix
                     }
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 return "{\"status\":\"failed\"}";
             }
