@@ -824,7 +824,7 @@ namespace beldaLix
 
 							StringBuilder sbHtml = new StringBuilder();
 
-							int i2 = 0;
+							int index = 0;
 							int cMPG = 0;
 							double totalMPG = 0;
 
@@ -845,7 +845,7 @@ namespace beldaLix
 									if ((amount != 0m) && (liter != 0)) pricePerLitre = (double)amount / liter;
 								}
 	
-								sbHtml.Append(@"<li id=""" + i2 + @"""><span class=""dateBlock"">");
+								sbHtml.Append(@"<li id=""" + index + @"""><span class=""dateBlock"">");
 
 								sbHtml.Append(@"<h4>" + fuelConsumption.Date.Day + @"</h4>");
 	
@@ -866,7 +866,7 @@ namespace beldaLix
 									cMPG++;
 								}
 
-								i2++;
+								index++;
 							}
 
 							if (cMPG > 1) totalMPG = totalMPG / cMPG;

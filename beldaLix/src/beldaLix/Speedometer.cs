@@ -68,13 +68,13 @@ namespace beldaLix
                 // At least two tracks are needed; otherwise -1 signals no estimate.
                 if(Tracks.Count >= 2)
                 {
-                    var tr1 = Tracks[Tracks.Count - 1];
-                    var tr2 = Tracks[0];
+                    var newest = Tracks[Tracks.Count - 1];
+                    var oldest = Tracks[0];
                     // Distance between the newest and oldest track in the window over the time
                     // between them; two tracks taken at the same time give no estimate.
-                    double hours = (tr1.Taken - tr2.Taken).TotalHours;
+                    double hours = (newest.Taken - oldest.Taken).TotalHours;
                     if (hours > 0)
-                        return GPS.Distance(tr1.Latitude, tr1.Longitude, tr2.Latitude, tr2.Longitude, DistanceType.Kilometers) / hours;
+                        return GPS.Distance(newest.Latitude, newest.Longitude, oldest.Latitude, oldest.Longitude, DistanceType.Kilometers) / hours;
                 }
             }
 
